@@ -1,0 +1,193 @@
+using Com.OneSignal;
+using CyreTo.Helpers;
+using CyreTo.Helpers.Constants;
+using CyreTo.Helpers.LanguageBase;
+using CyreTo.Interfaces;
+using CyreTo.Views;
+using PanCardView;
+using System.Collections.Generic;
+using Telerik.XamarinForms.Primitives;
+using Xamarin.Forms;
+using static CyreTo.Helpers.AnalyticsConstants;
+
+namespace CyreTo.Views
+{
+    public partial class ItemDetailView : ContentPage
+    {
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            setLanguage();
+
+            // This runs every time the page appears, including on return from the cart, so one
+            // visit can be tracked more than once.
+            var pageActions = new Dictionary<string, string>() {
+                { AnalyticsParameterConstants.SCREEN_NAME, AnalyticsEventConstants.ScreenItemDetailView.ToString() },
+                { AnalyticsParameterConstants.SCREEN_CLASS, nameof(ItemDetailView) }
+            };
+            Analytics.TrackVisit(Cres.LMA_EVENT_SCREEN_VISITED, pageActions);
+        }
+
+        /// <summary>
+        /// Base is called once here with its result discarded, and again below only when the popup
+        /// was open.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            base.OnBackButtonPressed();
+            // An open solution popup takes the first back press: it is closed and the page stays.
+            if (ViewModel.SolutionPopupIsOpened)
+            {
+                ViewModel.SolutionPopupIsOpened = false;
+                return base.OnBackButtonPressed();
+            }
+            else
+            {
+                // False leaves the press unhandled, so the platform's default back navigation
+                // runs.
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Binding paths are plain strings resolved against the BindingContext with no compile-time
+        /// check. A renamed view-model property leaves its control blank or inert, and nothing is
+        /// thrown. This method appends children, so calling it twice duplicates the whole layout.
+        /// </summary>
+        private void InitializeLayoutBindings()
+        {
+            // Solution popup
+            popup.SetBinding(RadPopup.IsOpenProperty, "SolutionPopupIsOpened");
+
+            var solutionImage = new Image();
+            solutionImage.SetBinding(Image.SourceProperty, "SolutionItem.Image");
+
+            var solutionNameLabel = new Label();
+            solutionNameLabel.SetBinding(Label.TextProperty, "SolutionItem.Name");
+
+            var solutionShortDescriptionLabel = new Label();
+            solutionShortDescriptionLabel.SetBinding(Label.TextProperty, "SolutionItem.ShortDescription");
+
+            var solutionPriceLabel = new Label();
+            solutionPriceLabel.SetBinding(Label.TextProperty, "SolutionItem.PriceFormatted");
+
+            var solutionMinusButton = new Button { Text = "-" };
+            // The quantity buttons share IsEnabled with the main layout, so they lock along with
+            // it.
+            solutionMinusButton.SetBinding(IsEnabledProperty, "IsEnabled");
+            solutionMinusButton.SetBinding(Button.CommandProperty, "SolutionMinusCommand");
+            // A "." path passes the current BindingContext itself as the command parameter.
+            solutionMinusButton.SetBinding(Button.CommandParameterProperty, ".");
+
+            var solutionQuantityLabel = new Label();
+            solutionQuantityLabel.SetBinding(Label.TextProperty, "SolutionItem.QuantityToAddToCart");
+
+            var solutionPlusButton = new Button { Text = "+" };
+            solutionPlusButton.SetBinding(IsEnabledProperty, "IsEnabled");
+            solutionPlusButton.SetBinding(Button.CommandProperty, "SolutionPlusCommand");
+            solutionPlusButton.SetBinding(Button.CommandParameterProperty, ".");
+
+            var solutionAddToCartButton = new Button();
+            solutionAddToCartButton.SetBinding(Button.CommandProperty, "SolutionAddToCartCommand");
+
+            var solutionCloseButton = new Button();
+            solutionCloseButton.SetBinding(Button.CommandProperty, "SolutionCloseCommand");
+
+            // The order of the children sets the order from top to bottom in the popup.
+            popup.Content = new StackLayout
+            {
+                Children =
+                {
+                    solutionImage,
+                    solutionNameLabel,
+                    solutionShortDescriptionLabel,
+                    solutionPriceLabel,
+                    new StackLayout
+                    {
+                        Orientation = StackOrientation.Horizontal,
+                        Children = { solutionMinusButton, solutionQuantityLabel, solutionPlusButton }
+                    },
+                    solutionAddToCartButton,
+                    solutionCloseButton
+                }
+            };
+
+            // Item details
+            mainLayout.SetBinding(IsEnabledProperty, "IsEnabled");
+
+            var imageRotator = new CarouselView();
+            // The carousel takes its images from SelectedItem, while its position comes from a
+            // separate view-model property.
+            imageRotator.SetBinding(CardsView.ItemsSourceProperty, "SelectedItem.ImageCollection");
+            imageRotator.SetBinding(CardsView.SelectedIndexProperty, "RotatorSelectedIndex");
+
+            var nameLabel = new Label();
+            nameLabel.SetBinding(Label.TextProperty, "SelectedItem.Name");
+
+            var stockLabel = new Label();
+            stockLabel.SetBinding(Label.TextProperty, "SelectedItem.AvailableInStock");
+
+            var stockStatusLabel = new Label();
+            // This label and the stock label above both show AvailableInStock unchanged, because
+            // neither binding has a converter or a format.
+            stockStatusLabel.SetBinding(Label.TextProperty, "SelectedItem.AvailableInStock");
+
+            var shortDescriptionLabel = new Label();
+            shortDescriptionLabel.SetBinding(Label.TextProperty, "SelectedItem.ShortDescription");
+
+            var priceLabel = new Label();
+            priceLabel.SetBinding(Label.TextProperty, "SelectedItem.PriceFormatted");
+
+            var bundleLayout = new StackLayout();
+            // The bundle and configurable-image sections are created empty here, so their
+            // visibility flags only decide whether an empty area is shown.
+            bundleLayout.SetBinding(IsVisibleProperty, "IsBundleItem");
+
+            var configurableImagesLayout = new StackLayout();
+            configurableImagesLayout.SetBinding(IsVisibleProperty, "IsConfigurableImagesVisible");
+
+            var minusButton = new Button { Text = "-" };
+            minusButton.SetBinding(IsEnabledProperty, "IsEnabled");
+            minusButton.SetBinding(Button.CommandProperty, "MinusCommand");
+            minusButton.SetBinding(Button.CommandParameterProperty, ".");
+
+            var quantityLabel = new Label();
+            quantityLabel.SetBinding(Label.TextProperty, "SelectedItem.QuantityToAddToCart");
+
+            var plusButton = new Button { Text = "+" };
+            plusButton.SetBinding(IsEnabledProperty, "IsEnabled");
+            plusButton.SetBinding(Button.CommandProperty, "PlusCommand");
+            plusButton.SetBinding(Button.CommandParameterProperty, ".");
+
+            var descriptionLabel = new Label();
+            descriptionLabel.SetBinding(Label.TextProperty, "SelectedItem.Description");
+
+            var addToCartButton = new Button();
+            addToCartButton.SetBinding(Button.CommandProperty, "AddToCartCommand");
+
+            // Children are added in display order, so moving a line moves that control on screen.
+            mainLayout.Children.Add(imageRotator);
+            mainLayout.Children.Add(nameLabel);
+            mainLayout.Children.Add(stockLabel);
+            mainLayout.Children.Add(stockStatusLabel);
+            mainLayout.Children.Add(shortDescriptionLabel);
+            mainLayout.Children.Add(priceLabel);
+            mainLayout.Children.Add(bundleLayout);
+            mainLayout.Children.Add(configurableImagesLayout);
+            mainLayout.Children.Add(new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Children = { minusButton, quantityLabel, plusButton }
+            });
+            mainLayout.Children.Add(descriptionLabel);
+            mainLayout.Children.Add(addToCartButton);
+
+            // Top bar
+            var cartToolbarItem = new ToolbarItem();
+            // The cart toolbar item gets its command from the binding alone and has no text or
+            // icon set in this method.
+            cartToolbarItem.SetBinding(MenuItem.CommandProperty, "GoToCartTopBarCommand");
+            ToolbarItems.Add(cartToolbarItem);
+        }
+    }
+}
