@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Threading.Tasks;
 using Akavache;
 using Autofac;
@@ -6,8 +8,10 @@ using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using CyreTo.Bootstrap;
 using CyreTo.Contracts.Services.General;
+using CyreTo.ViewModels;
 using Plugin.Multilingual;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 
 namespace CyreTo

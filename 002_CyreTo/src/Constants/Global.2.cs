@@ -8,7 +8,7 @@ using Telerik.XamarinForms.Primitives;
 namespace CyreTo.Constants
 {
     //Golbal:: public global static properties
-    public static class Global
+    public static partial class Global
     {
         public static List<ParentChildCategory> ParentChildCategoryList { get; set; }
         public static ITabHomeSection TabHomeSection { get; set; }
@@ -23,8 +23,6 @@ namespace CyreTo.Constants
         public static string CartCountFirstLoad = "0";
         public static string GuestQuoteID = "";
         public static bool FromBack { get; set; }
-        public static RadTabView tabMain = null;
-        public static HomeViewModel homeViewModel { get; set; }
         public static string TempUserPaymentEmail { get; set; }
         public static int TempUserAddressId { get; set; }
 

@@ -4,7 +4,6 @@ using Telerik.XamarinForms.Primitives;
 using CyreTo.Contracts.Services.Data;
 using Plugin.Multilingual;
 using CyreTo.ViewModels;
-using CyreTo.Models.Data;
 
 namespace CyreTo.Constants
 {
@@ -12,7 +11,7 @@ namespace CyreTo.Constants
     /// Shared static state. HomeView assigns tabMain and homeViewModel here so other code can reach
     /// the tab control and the page's view model.
     /// </summary>
-    public static class Global
+    public static partial class Global
     {
         /// <summary>
         /// Read once, when the class is first used. Later culture changes do not reach it unless it
@@ -25,10 +24,10 @@ namespace CyreTo.Constants
         public static string Vendor { get; set; }
         public static string BarcodeResult { get; set; }
         public static RadTabView tabMain { get; set; }
-        public static TabHomeViewModel tabHomeViewModel { get; set; }
-        public static TabPromotionViewModel tabPromotionViewModel { get; set; }
-        public static TabCartViewModel tabCartViewModel { get; set; }
-        public static TabProfileViewModel tabProfileViewModel { get; set; }
+        public static ITabHomeSection tabHomeViewModel { get; set; }
+        public static ITabPromotionSection tabPromotionViewModel { get; set; }
+        public static ITabCartSection tabCartViewModel { get; set; }
+        public static ITabProfileSection tabProfileViewModel { get; set; }
         public static HomeViewModel homeViewModel { get; set; }
     }
 }

@@ -11,7 +11,6 @@ using CyreTo.AppResources;
 using CyreTo.Constants;
 using CyreTo.Contracts.Services.Data;
 using CyreTo.Contracts.Services.General;
-using CyreTo.Effects;
 using CyreTo.Models;
 using CyreTo.Services;
 using CyreTo.ViewModels.Base;

@@ -9,7 +9,6 @@ using CyreTo.Models;
 using CyreTo.AppResources;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using CyreTo.DataBase.LocalDatabase;
 using CyreTo.Constants;
 using Plugin.Settings;
 using System.Web;

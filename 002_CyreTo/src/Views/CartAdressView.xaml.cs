@@ -1,3 +1,4 @@
+using CyreTo.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using CyreTo.ViewModels;

@@ -1,32 +1,17 @@
 using Com.OneSignal;
-using CyreTo.Helpers;
-using CyreTo.Helpers.Constants;
-using CyreTo.Helpers.LanguageBase;
-using CyreTo.Interfaces;
+using CyreTo.ViewModels;
 using CyreTo.Views;
 using PanCardView;
 using System.Collections.Generic;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
-using static CyreTo.Helpers.AnalyticsConstants;
+using CarouselView = PanCardView.CarouselView;
 
 namespace CyreTo.Views
 {
     public partial class ItemDetailView : ContentPage
     {
-        protected override void OnAppearing()
-        {
-            base.OnAppearing();
-            setLanguage();
-
-            // This runs every time the page appears, including on return from the cart, so one
-            // visit can be tracked more than once.
-            var pageActions = new Dictionary<string, string>() {
-                { AnalyticsParameterConstants.SCREEN_NAME, AnalyticsEventConstants.ScreenItemDetailView.ToString() },
-                { AnalyticsParameterConstants.SCREEN_CLASS, nameof(ItemDetailView) }
-            };
-            Analytics.TrackVisit(Cres.LMA_EVENT_SCREEN_VISITED, pageActions);
-        }
+        ItemDetailViewModel ViewModel => viewModel;
 
         /// <summary>
         /// Base is called once here with its result discarded, and again below only when the popup

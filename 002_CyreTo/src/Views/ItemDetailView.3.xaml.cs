@@ -6,29 +6,10 @@ namespace CyreTo.Views
 	using Telerik.XamarinForms.Input;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
-	using CyreTo.Resources;
 	using FFImageLoading.Forms;
 
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ItemDetailView : ContentPage
 	{
-		/// <summary>
-		/// Set from the BindingContext after InitializeComponent; null if the XAML does not attach
-		/// an ItemDetailViewModel.
-		/// </summary>
-		ItemDetailViewModel viewModel;
-		public ItemDetailView()
-		{
-			InitializeComponent();
-
-			viewModel = (ItemDetailViewModel)BindingContext;
-		}
-
-		protected override bool OnBackButtonPressed()
-		{
-			return Shared.OnBackButtonHandled(this.viewModel.ContinueShoppingCommand);
-		}
-
 		async void HandleCheckOutBtnClicked(object sender, System.EventArgs e)
 		{
 

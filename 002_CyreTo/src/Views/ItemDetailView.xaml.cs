@@ -1,7 +1,5 @@
 using System;
 using Acr.UserDialogs;
-using CyreTo.Services.Interfaces;
-using CyreTo.Utils;
 using CyreTo.ViewModels;
 using Plugin.Messaging;
 using Xamarin.Forms;

@@ -6,7 +6,6 @@ namespace CyreTo.Views
 	using Telerik.XamarinForms.Input;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
-	using CyreTo.Resources;
 
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class LensCategoryView : ContentPage

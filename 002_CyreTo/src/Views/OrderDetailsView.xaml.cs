@@ -1,7 +1,9 @@
+using CyreTo.Extensions;
 using CyreTo.ViewModels;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Page = Xamarin.Forms.Page;
 
 namespace CyreTo.Views
 {
@@ -11,8 +13,13 @@ namespace CyreTo.Views
 
         private OrderDetailsViewModel viewModel;
 
+        /// <summary>
+        /// Code-behind only loads the XAML; the view model is wired there by
+        /// ViewModelLocator.AutoWireViewModel.
+        /// </summary>
         public OrderDetailsView()
         {
+            // Must run first so the compiled XAML builds the named layouts and bindings.
             InitializeComponent();
             // Cast after InitializeComponent so the layout's view model is set; a BindingContext
             // of another type throws InvalidCastException.

@@ -1,5 +1,3 @@
-using CyreTo.Classes;
-using CyreTo.ViewModels.Shared;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
