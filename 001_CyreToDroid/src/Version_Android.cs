@@ -2,6 +2,8 @@ using Android.App;
 using Android.Content.PM;
 using CyreTo.Contracts.Services.General;
 
+[assembly: Xamarin.Forms.Dependency(typeof(CyreTo.Droid.Version_Android))]
+
 namespace CyreTo.Droid
 {
     public class Version_Android : IAppVersion

@@ -5,6 +5,8 @@ using CyreTo.Controls;
 using Xamarin.Forms.Platform.Android;
 using Picker = Xamarin.Forms.Picker;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CyreTo.Controls.CustomPicker), typeof(CyreTo.Droid.Renderers.CustomPickerRenderer))]
+
 namespace CyreTo.Droid.Renderers
 {
     public class CustomPickerRenderer : PickerRenderer

@@ -4,6 +4,8 @@ using Android.Views;
 using Android.Widget;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CyreTo.Controls.CustomSwitch), typeof(CyreTo.Droid.Renderers.CustomSwitchRenderer))]
+
 
 namespace CyreTo.Droid.Renderers
 {

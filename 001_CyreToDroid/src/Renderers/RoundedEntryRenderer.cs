@@ -6,6 +6,8 @@ using Android.Views;
 using CyreTo.Controls;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CyreTo.Controls.RoundedEntry), typeof(CyreTo.Droid.Renderers.RoundedEntryRenderer))]
+
 namespace CyreTo.Droid.Renderers
 {
     public class RoundedEntryRenderer : EntryRenderer
