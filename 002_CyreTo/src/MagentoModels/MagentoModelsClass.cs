@@ -181,10 +181,13 @@ namespace CyreTo.MagentoModels
         public int total_count { get; set; }
     }
 
+    /// <summary>
+    /// value is a string for most codes and a JSON array for category_ids.
+    /// </summary>
     public class CustomAttributeChild
     {
         public string attribute_code { get; set; }
-        public string value { get; set; }
+        public object value { get; set; }
     }
     public class Filter
     {
@@ -218,11 +221,197 @@ namespace CyreTo.MagentoModels
     }
 
     /// <summary>
-    /// A payment option; code identifies it and title is the display text.
+    /// A payment option; code identifies it and title is the display text. The same type is the
+    /// paymentMethod sent with the payment information (po_number, method, additional_data,
+    /// extension_attributes).
     /// </summary>
     public class PaymentMethod
     {
         public string code { get; set; }
         public string title { get; set; }
+        public string po_number { get; set; }
+        public string method { get; set; }
+        public List<string> additional_data { get; set; }
+        public ExtensionAttributes3 extension_attributes { get; set; }
+    }
+
+    public class ExtensionAttributes3
+    {
+        public List<string> agreement_ids { get; set; }
+    }
+
+    public class PaymentInformationRootObject
+    {
+        public string email { get; set; }
+        public PaymentMethod paymentMethod { get; set; }
+    }
+
+    /// <summary>
+    /// Body of the knet payment call; only method is set on its payment method.
+    /// </summary>
+    public class PaymentMethodRootObject
+    {
+        public int cart_id { get; set; }
+        public PaymentMethod3 paymentMethod { get; set; }
+    }
+
+    public class PaymentMethod3 : PaymentMethod
+    {
+    }
+
+    public class ResetCustomerPassword
+    {
+        public string email { get; set; }
+        public string template { get; set; }
+        public int websiteId { get; set; }
+    }
+
+    /// <summary>
+    /// The customer of customers/me, read, changed and sent back whole under "customer".
+    /// </summary>
+    public class Customer
+    {
+        public int id { get; set; }
+        public string email { get; set; }
+        public string firstname { get; set; }
+        public string lastname { get; set; }
+        public string default_billing { get; set; }
+        public string default_shipping { get; set; }
+        public List<Models.Address> addresses { get; set; }
+        public CustomerExtensionAttributes extension_attributes { get; set; }
+    }
+
+    public class CustomerExtensionAttributes
+    {
+        public bool is_subscribed { get; set; }
+    }
+
+    public class CustomerRootObject
+    {
+        public Customer customer { get; set; }
+    }
+
+    /// <summary>
+    /// A cart line as the store returns it; item_id is what update and delete address.
+    /// </summary>
+    public class GetUserCartItemsResult : CartItem
+    {
+        public int item_id { get; set; }
+    }
+
+    public class AddCartItemResult : GetUserCartItemsResult
+    {
+    }
+
+    /// <summary>
+    /// A category of categories/list; children lists the child ids, empty for a leaf.
+    /// </summary>
+    public class ItemChild
+    {
+        public int id { get; set; }
+        public int parent_id { get; set; }
+        public string name { get; set; }
+        public int position { get; set; }
+        public string children { get; set; }
+        public List<CustomAttributeChild> custom_attributes { get; set; }
+    }
+
+    /// <summary>
+    /// An order of GET orders.
+    /// </summary>
+    public class Item5
+    {
+        public int entity_id { get; set; }
+        public string increment_id { get; set; }
+        public string status { get; set; }
+        public string updated_at { get; set; }
+        public double base_grand_total { get; set; }
+        public string base_currency_code { get; set; }
+        public List<Item3> items { get; set; }
+    }
+
+    /// <summary>
+    /// An order line.
+    /// </summary>
+    public class Item3
+    {
+        public int order_id { get; set; }
+    }
+
+    public class Address2
+    {
+    }
+
+    public class Total
+    {
+    }
+
+    /// <summary>
+    /// The shipments of an order, each with its carrier tracks.
+    /// </summary>
+    public class OrderTrackResult
+    {
+        public List<Shipment> items { get; set; }
+    }
+
+    public class Shipment
+    {
+        public List<Track> tracks { get; set; }
+    }
+
+    public class Track
+    {
+        public string carrier_code { get; set; }
+        public string track_number { get; set; }
+    }
+
+    public class ShippingMethodResult
+    {
+    }
+
+    public class ShippingInformationRootObject
+    {
+    }
+
+    public class BillingInformationRootObject
+    {
+        public BillingAddress2 address { get; set; }
+        public bool useForShipping { get; set; }
+    }
+
+    public class BillingAddress2 : ShippingAddress2
+    {
+        public int customer_id { get; set; }
+    }
+
+    public class ShippingAddressRootObject2
+    {
+        public AddressInformation2 addressInformation { get; set; }
+    }
+
+    public class AddressInformation2
+    {
+        public ShippingAddress2 shipping_address { get; set; }
+        public string shipping_method_code { get; set; }
+        public string shipping_carrier_code { get; set; }
+    }
+
+    /// <summary>
+    /// A cart address under the store's field names.
+    /// </summary>
+    public class ShippingAddress2
+    {
+        public string region { get; set; }
+        public int region_id { get; set; }
+        public string region_code { get; set; }
+        public string country_id { get; set; }
+        public List<string> street { get; set; }
+        public string postcode { get; set; }
+        public string city { get; set; }
+        public string firstname { get; set; }
+        public string lastname { get; set; }
+        public string email { get; set; }
+        public string telephone { get; set; }
+        public int same_as_billing { get; set; }
     }
 }

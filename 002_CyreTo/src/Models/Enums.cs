@@ -1,0 +1,12 @@
+namespace CyreTo.Models
+{
+    public static class Enums
+    {
+    }
+
+    public enum OperationType
+    {
+        Add,
+        Remove
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyreTo.Models
+{
+    public class Pie
+    {
+    }
+}
