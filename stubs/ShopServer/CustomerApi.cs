@@ -96,7 +96,8 @@ public static class CustomerApi
         foreach (var field in new[] { "firstname", "lastname" })
         {
             string value = J.Str(data[field])?.Trim();
-            if (string.IsNullOrEmpty(value) && (data[field] != null || customer.Firstname == null))
+            string current = field == "firstname" ? customer.Firstname : customer.Lastname;
+            if (string.IsNullOrEmpty(value) && (data[field] != null || current == null))
             {
                 throw Required(field);
             }

@@ -1,7 +1,7 @@
 // Stand-in for the shop's web host: serves the Magento 2 REST API, the PayTabs gateway, the KNET
 // page and the country calling-code service on 127.0.0.1. It reads each raw request target itself
 // (queries may arrive inside the path as %3F, see endpoints.md §0) and hands it to the routes of
-// CatalogApi, CustomerApi, CartApi and Gateways.
+// CustomerApi, CatalogApi, CartApi, OrderApi and Gateways.
 using System.Net;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -74,6 +74,10 @@ public sealed class Server
         catch (ApiError e)
         {
             res = Res.Error(e.Status, e.Message, e.Parameters);
+        }
+        catch (Exception e) when (e is not OperationCanceledException)
+        {
+            res = Res.Error(500, "Internal Error. Details are available in Magento log file. " + e.Message, null);
         }
         ctx.Response.StatusCode = res.Status;
         if (res.Location != null)
