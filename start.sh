@@ -6,8 +6,8 @@ cd "$(dirname "$0")"
 PORT="${CYRETO_PORT:-5080}"
 export CYRETO_DATA_DIR="${CYRETO_DATA_DIR:-$PWD/.data}"
 mkdir -p "$CYRETO_DATA_DIR"
-dotnet build stubs/ShopServer -nologo -v q >&2
-dotnet build stubs/AndroidLauncher -nologo -v q >&2
+dotnet build stubs/ShopServer -nologo -v q -clp:NoSummary >&2
+dotnet build stubs/AndroidLauncher -nologo -v q -clp:NoSummary >&2
 setsid dotnet run --no-build --project stubs/ShopServer -- --urls "http://127.0.0.1:$PORT" > "$CYRETO_DATA_DIR/shopserver.log" 2>&1 &
 SERVER=$!
 trap 'kill -- -$SERVER 2>/dev/null || true' EXIT

@@ -1,11 +1,15 @@
 // Stand-in for Android's home-screen launcher: starts the head's activity marked MainLauncher
 // and shows the screen after each command read from standard input, until quit or end of input.
 using System;
+using System.IO;
 using System.Reflection;
 using Android.Host;
 
+// What the app writes to the console goes where Android sends it (logcat): standard error.
+TextWriter display = Console.Out;
+Console.SetOut(Console.Error);
 Screen screen = await Screen.Launch(Assembly.Load("CyreToDroid"));
-Console.WriteLine(screen.Render());
+display.WriteLine(screen.Render());
 string line;
 while (!screen.IsClosed && (line = Console.ReadLine()) != null)
 {
@@ -19,10 +23,10 @@ while (!screen.IsClosed && (line = Console.ReadLine()) != null)
     }
     catch (ArgumentException e)
     {
-        Console.WriteLine(e.Message);
+        display.WriteLine(e.Message);
         continue;
     }
-    Console.WriteLine();
-    Console.WriteLine(screen.Render());
+    display.WriteLine();
+    display.WriteLine(screen.Render());
 }
 await screen.Close();

@@ -15,7 +15,7 @@ namespace Android.Host
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private readonly Thread _thread;
         private int _pending;
-        private long _lastWork = Environment.TickCount64;
+        private long _done;
 
         static Looper()
         {
@@ -115,18 +115,30 @@ namespace Android.Host
         }
 
         /// <summary>
-        /// Completes once no work is queued or running, no HTTP request is in flight and the thread
-        /// has been quiet for <paramref name="quiet"/>; gives up after <paramref name="max"/>.
+        /// Completes once no work is queued or running here or in the thread pool, no HTTP request
+        /// is in flight and all has been quiet for <paramref name="quiet"/>; gives up after
+        /// <paramref name="max"/>. Polls on a thread of its own, so as not to count itself.
         /// </summary>
-        public async Task WaitIdle(TimeSpan quiet, TimeSpan max)
+        public Task WaitIdle(TimeSpan quiet, TimeSpan max) => Task.Factory.StartNew(() =>
         {
             var watch = Stopwatch.StartNew();
-            while (watch.Elapsed < max && !(Volatile.Read(ref _pending) == 0 && Volatile.Read(ref s_httpInFlight) <= 0
-                && Environment.TickCount64 - Interlocked.Read(ref _lastWork) >= quiet.TotalMilliseconds))
+            long quietSince = 0;
+            (long, long) seen = (-1, -1);
+            while (watch.Elapsed < max)
             {
-                await Task.Delay(15);
+                (long, long) now = (Interlocked.Read(ref _done), ThreadPool.CompletedWorkItemCount);
+                if (now != seen || Volatile.Read(ref _pending) > 0 || Volatile.Read(ref s_httpInFlight) > 0 || ThreadPool.PendingWorkItemCount > 0)
+                {
+                    quietSince = watch.ElapsedMilliseconds;
+                }
+                else if (watch.ElapsedMilliseconds - quietSince >= quiet.TotalMilliseconds)
+                {
+                    return;
+                }
+                seen = now;
+                Thread.Sleep(10);
             }
-        }
+        }, CancellationToken.None, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 
         public void Quit() => _queue.CompleteAdding();
 
@@ -148,7 +160,7 @@ namespace Android.Host
                     }
                     Console.Error.WriteLine("! " + e);
                 }
-                Interlocked.Exchange(ref _lastWork, Environment.TickCount64);
+                Interlocked.Increment(ref _done);
                 Interlocked.Decrement(ref _pending);
             }
         }

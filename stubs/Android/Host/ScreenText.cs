@@ -16,6 +16,8 @@ namespace Android.Host
     {
         private const int MaxWebLines = 20;
         private const int MaxPickerItems = 30;
+        private const int MaxRowLines = 4;
+        private const int MaxRowLength = 200;
         private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> s_itemViews =
             new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         private static readonly ConditionalWeakTable<Cell, object> s_appeared = new ConditionalWeakTable<Cell, object>();
@@ -206,7 +208,7 @@ namespace Android.Host
             }
         }
 
-        /// <summary>Views side by side share a line when each shows as one line.</summary>
+        /// <summary>Views side by side share a line when each is short (a tab strip, a bar of icons).</summary>
         private void Row(IEnumerable<View> views, List<string> o)
         {
             List<List<string>> parts = views.Select(v =>
@@ -215,9 +217,10 @@ namespace Android.Host
                 View(v, lines);
                 return lines;
             }).Where(lines => lines.Count > 0).ToList();
-            if (parts.Count > 1 && parts.All(p => p.Count == 1))
+            string line = string.Join("  ", parts.Select(p => string.Join(" ", p)));
+            if (parts.Count > 1 && parts.All(p => p.Count <= MaxRowLines) && line.Length <= MaxRowLength)
             {
-                o.Add(string.Join("  ", parts.Select(p => p[0])));
+                o.Add(line);
             }
             else
             {
