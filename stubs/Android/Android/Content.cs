@@ -52,7 +52,6 @@ namespace Android.Content.PM
 {
     public enum ScreenOrientation
     {
-        Unspecified = -1,
         Portrait = 1
     }
 
@@ -63,8 +62,6 @@ namespace Android.Content.PM
 
     public class PackageInfo
     {
-        public string PackageName { get; internal set; }
-
         public string VersionName { get; internal set; }
 
         public int VersionCode { get; internal set; }
@@ -75,25 +72,26 @@ namespace Android.Content.PM
     {
         private static readonly XNamespace Ns = "http://schemas.android.com/apk/res/android";
         private readonly PackageInfo _info;
+        private readonly string _packageName;
 
         internal PackageManager(Assembly apk)
         {
             using Stream stream = apk.GetManifestResourceStream("AndroidManifest.xml")
                 ?? throw new InvalidOperationException(apk.GetName().Name + " has no embedded AndroidManifest.xml");
             XElement manifest = XDocument.Load(stream).Root;
+            _packageName = (string)manifest.Attribute("package");
             _info = new PackageInfo
             {
-                PackageName = (string)manifest.Attribute("package"),
                 VersionName = (string)manifest.Attribute(Ns + "versionName"),
                 VersionCode = (int?)manifest.Attribute(Ns + "versionCode") ?? 0
             };
         }
 
-        internal string PackageName => _info.PackageName;
+        internal string PackageName => _packageName;
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
-            if (packageName != _info.PackageName)
+            if (packageName != _packageName)
             {
                 throw new InvalidOperationException("Package not installed: " + packageName);
             }
@@ -129,8 +127,6 @@ namespace Android.OS
         {
             PutAll(other);
         }
-
-        public ICollection<string> KeySet() => _values.Keys;
 
         public void PutString(string key, string value) => _values[key] = value;
 

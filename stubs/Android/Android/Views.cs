@@ -1,14 +1,12 @@
 // Stand-in for Android's views, widgets, colours, drawables and display units (Mono.Android):
 // plain objects that keep what the renderers set on them, so the screen and tests can read it.
 using Android.Content;
-using Android.Graphics;
 using Android.Graphics.Drawables;
 
 namespace Android.Views
 {
     public enum GravityFlags
     {
-        NoGravity = 0,
         CenterHorizontal = 1,
         Left = 3,
         Right = 5
@@ -100,8 +98,6 @@ namespace Android.Graphics
         public byte B { get; }
 
         public byte A { get; }
-
-        public override string ToString() => $"#{A:X2}{R:X2}{G:X2}{B:X2}";
     }
 }
 
@@ -109,8 +105,7 @@ namespace Android.Graphics.Drawables
 {
     public enum ShapeType
     {
-        Rectangle = 0,
-        Oval = 1
+        Rectangle = 0
     }
 
     public abstract class Drawable

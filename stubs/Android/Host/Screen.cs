@@ -13,7 +13,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using FormsApplication = Xamarin.Forms.Application;
 
@@ -228,29 +227,13 @@ namespace Android.Host
             Activity next = _activities.LastOrDefault();
             next?.Start();
             next?.Resume();
-            if (next == null)
-            {
-                IsClosed = true;
-                MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
-            }
+            IsClosed = next == null;
         }
 
         /// <summary>FormsAppCompatActivity.LoadApplication: the app's pages go on this screen.</summary>
-        internal void Host(FormsAppCompatActivity activity, FormsApplication application)
+        internal void Host(FormsApplication application)
         {
             _app = application;
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, async (page, alert) =>
-            {
-                if (alert.Accept == null)
-                {
-                    await UserDialogs.Instance.AlertAsync(alert.Message, alert.Title, alert.Cancel);
-                    alert.SetResult(false);
-                }
-                else
-                {
-                    alert.SetResult(await UserDialogs.Instance.ConfirmAsync(alert.Message, alert.Title, alert.Accept, alert.Cancel));
-                }
-            });
         }
 
         /// <summary>Back key: the modal page, else the main page, may handle it; else the activity finishes.</summary>
@@ -296,7 +279,7 @@ namespace Android.Host
             {
                 page = page.Navigation.ModalStack.Last();
             }
-            for (; page != null; page = page is FlyoutPage flyout ? flyout.Detail : (page as IPageContainer<Page>)?.CurrentPage)
+            for (; page != null; page = (page as IPageContainer<Page>)?.CurrentPage)
             {
                 pages.Add(page);
             }

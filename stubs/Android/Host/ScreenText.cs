@@ -15,7 +15,6 @@ namespace Android.Host
     internal sealed class ScreenText
     {
         private const int MaxWebLines = 20;
-        private const int MaxPickerItems = 30;
         private const int MaxRowLines = 4;
         private const int MaxRowLength = 200;
         private static readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> s_itemViews =
@@ -63,25 +62,10 @@ namespace Android.Host
 
         public void Page(Page page, List<string> o)
         {
-            switch (page)
+            if (page is IPageContainer<Page> container)
             {
-                case FlyoutPage flyout:
-                    if (flyout.IsPresented)
-                    {
-                        Page(flyout.Flyout, o);
-                    }
-                    Page(flyout.Detail, o);
-                    return;
-                case TabbedPage tabs:
-                    o.Add("Tabs: " + string.Join(" | ", tabs.Children.Select(tab =>
-                        Number(new Target { Tap = () => tabs.CurrentPage = tab }) + tab.Title + (tab == tabs.CurrentPage ? " *" : ""))));
-                    Page(tabs.CurrentPage, o);
-                    return;
-                case IPageContainer<Page> container:
-                    Page(container.CurrentPage, o);
-                    return;
-                case null:
-                    return;
+                Page(container.CurrentPage, o);
+                return;
             }
             o.Add("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
             List<ToolbarItem> tools = page.ToolbarItems.Where(t => t.IsEnabled).ToList();
@@ -113,29 +97,18 @@ namespace Android.Host
                     string caption = string.IsNullOrEmpty(button.Text) ? Short(button.ImageSource) : button.Text;
                     o.Add(button.IsEnabled ? Number(new Target { Tap = button.SendClicked }) + $"[ {caption} ]" : $"[ {caption} ] (disabled)");
                     break;
-                case ImageButton imageButton:
-                    o.Add((imageButton.IsEnabled ? Number(new Target { Tap = imageButton.SendClicked }) : "") + $"[ {Short(imageButton.Source)} ]");
-                    break;
-                case InputView input:
-                    Input(input, o);
+                case Entry entry:
+                    string text = entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text;
+                    o.Add((entry.IsEnabled && !entry.IsReadOnly ? Number(new Target { Type = value => Type(entry, value) }) : "") + $"Entry {entry.Placeholder}: {text}");
                     break;
                 case Switch toggle:
                     o.Add(Number(new Target { Toggle = () => toggle.IsToggled = !toggle.IsToggled }) + "Switch: " + (toggle.IsToggled ? "on" : "off"));
-                    break;
-                case CheckBox check:
-                    o.Add(Number(new Target { Toggle = () => check.IsChecked = !check.IsChecked }) + "CheckBox: " + (check.IsChecked ? "checked" : "unchecked"));
                     break;
                 case Picker picker:
                     Picker(picker, o);
                     break;
                 case Image image:
                     o.Add("(image " + Short(image.Source) + ")");
-                    break;
-                case ActivityIndicator indicator:
-                    if (indicator.IsRunning)
-                    {
-                        o.Add("(busy)");
-                    }
                     break;
                 case WebView web:
                     var browser = (Platform.GetRenderer(web) as WebViewRenderer)?.Control;
@@ -228,32 +201,22 @@ namespace Android.Host
             }
         }
 
-        private void Input(InputView input, List<string> o)
+        /// <summary>Typing replaces the text, then the keyboard's return key completes the entry.</summary>
+        private static void Type(Entry entry, string value)
         {
-            string kind = input is Entry ? "Entry" : input is SearchBar ? "Search" : "Editor";
-            string placeholder = (input as Entry)?.Placeholder ?? (input as SearchBar)?.Placeholder ?? (input as Editor)?.Placeholder;
-            string text = input is Entry entry && entry.IsPassword ? new string('*', input.Text?.Length ?? 0) : input.Text;
-            Action<string> type = input.IsReadOnly || !input.IsEnabled ? null : value =>
-            {
-                input.Text = value;
-                (input as Entry)?.SendCompleted();
-                (input as ISearchBarController)?.OnSearchButtonPressed();
-            };
-            o.Add((type == null ? "" : Number(new Target { Type = type })) + $"{kind} {placeholder}: {text}");
+            entry.Text = value;
+            entry.SendCompleted();
         }
 
         private void Picker(Picker picker, List<string> o)
         {
             IList<string> items = picker.Items;
             string selected = picker.SelectedIndex >= 0 && picker.SelectedIndex < items.Count ? items[picker.SelectedIndex] : "(none)";
-            Action<string> pick = value =>
-            {
-                int index = int.TryParse(value, out int i) ? i : items.IndexOf(items.FirstOrDefault(s => string.Equals(s, value, StringComparison.OrdinalIgnoreCase)));
-                picker.SelectedIndex = index >= 0 && index < items.Count ? index : throw new ArgumentException("No item " + value);
-            };
+            Action<string> pick = value => picker.SelectedIndex = int.TryParse(value, out int index) && index >= 0 && index < items.Count
+                ? index
+                : throw new ArgumentException("No item " + value);
             o.Add((picker.IsEnabled ? Number(new Target { Pick = pick }) : "") + $"Picker {picker.Title}: {selected}");
-            o.Add("  {" + string.Join(", ", items.Take(MaxPickerItems).Select((s, i) => $"{i} {s}"))
-                + (items.Count > MaxPickerItems ? $", ... {items.Count} in all" : "") + "}");
+            o.Add("  {" + string.Join(", ", items.Select((item, i) => $"{i} {item}")) + "}");
         }
 
         /// <summary>ListView rows: cells made from ItemTemplate (TemplatedItems), as Android's list adapter does.</summary>
@@ -275,15 +238,7 @@ namespace Android.Host
                 Cell cell = cells[i];
                 string number = cell.IsEnabled ? Number(new Target { Tap = () => list.NotifyRowTapped(index, cell) }) : "";
                 var lines = new List<string>();
-                if (cell is ViewCell viewCell)
-                {
-                    View(viewCell.View, lines);
-                }
-                else if (cell is TextCell textCell)
-                {
-                    AddText(lines, textCell.Text);
-                    AddText(lines, textCell.Detail);
-                }
+                View((cell as ViewCell)?.View, lines);
                 Item(o, lines, number, list.SelectedItem != null && Equals(list.SelectedItem, cell.BindingContext));
                 if (!s_appeared.TryGetValue(cell, out _))
                 {
@@ -294,17 +249,13 @@ namespace Android.Host
             Header(list.Footer, o);
         }
 
-        /// <summary>CollectionView/CarouselView items built from ItemTemplate and kept while their item stays.</summary>
+        /// <summary>CollectionView items built from ItemTemplate (as Android's adapter does), kept while their item stays.</summary>
         private void Items(ItemsView itemsView, List<string> o)
         {
             var structured = itemsView as StructuredItemsView;
             var selectable = itemsView as SelectableItemsView;
             Header(structured?.Header, o);
             List<object> items = itemsView.ItemsSource?.Cast<object>().Where(item => item != null).ToList() ?? new List<object>();
-            if (itemsView is CarouselView carousel)
-            {
-                items = items.Skip(Math.Max(0, carousel.Position)).Take(1).ToList();
-            }
             if (items.Count == 0)
             {
                 Header(itemsView.EmptyView, o);

@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -16,7 +15,6 @@ using Android.Content;
 using Android.Host;
 using Android.OS;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Platform.Android;
 
 namespace Xamarin.Forms
 {
@@ -24,8 +22,6 @@ namespace Xamarin.Forms
     {
         [Obsolete("Context is obsolete as of version 2.5. Please use a local context instead.")]
         public static Context Context { get; private set; }
-
-        public static bool IsInitialized { get; private set; }
 
         public static void Init(Context activity, Bundle bundle)
         {
@@ -40,7 +36,6 @@ namespace Xamarin.Forms
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(new SystemResourcesProvider());
             DependencyService.RegisterSingleton<IDeserializer>(new PropertiesDeserializer());
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
         }
 
         private sealed class AndroidPlatformServices : IPlatformServices
@@ -194,7 +189,7 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             _application = application ?? throw new ArgumentNullException(nameof(application));
-            Screen.Current.Host(this, application);
+            Screen.Current.Host(application);
         }
 
         protected override void OnStart()

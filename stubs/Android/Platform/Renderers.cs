@@ -25,8 +25,6 @@ namespace Xamarin.Forms.Platform.Android
     {
         VisualElement Element { get; }
 
-        AView View { get; }
-
         void SetElement(VisualElement element);
     }
 
@@ -61,8 +59,6 @@ namespace Xamarin.Forms.Platform.Android
         public TNativeView Control { get; private set; }
 
         VisualElement IVisualElementRenderer.Element => Element;
-
-        AView IVisualElementRenderer.View => this;
 
         public void SetElement(VisualElement element)
         {
