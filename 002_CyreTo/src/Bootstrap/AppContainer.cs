@@ -36,7 +36,7 @@ namespace CyreTo.Bootstrap
             builder.RegisterType<FilterItemsViewModel>();
             builder.RegisterType<WebFormViewModel>();
             builder.RegisterType<SettingsViewModel>();
-            builder.RegisterType<MenuViewModel>();
+            builder.RegisterType<DrawerMenuViewSection>();
             builder.RegisterType<ChangeLanguageViewModel>();
             builder.RegisterType<CartPaymentSuccessViewModel>();
             builder.RegisterType<LensCategoryViewModel>();

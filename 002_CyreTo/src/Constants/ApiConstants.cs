@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using CyreTo.Models;
@@ -32,7 +33,10 @@ namespace CyreTo.Constants
         public static bool AllowNotification { get; set; }
         #endregion
 
-        public const string BaseApiUrl = "https://www.shop.example/";
+        // Settings: read once from the environment where set, otherwise the shipped values.
+        public static readonly string BaseApiUrl = Environment.GetEnvironmentVariable("CYRETO_SHOP_URL") ?? "https://www.shop.example/";
+        public static readonly string PaymentApiUrl = Environment.GetEnvironmentVariable("CYRETO_PAYMENT_URL") ?? "https://www.paytabs.com/";
+        public static readonly string CountryApiUrl = Environment.GetEnvironmentVariable("CYRETO_COUNTRY_URL") ?? "https://restcountries.eu/";
         
         private const string DemoUrl = "";
         public const string AdminUserName = "apiuser";

@@ -90,6 +90,14 @@ namespace CyreTo.Services
             }
         }
 
+        /// <summary>
+        /// Reports an exception caught while a view was being built, tagged with where it happened.
+        /// </summary>
+        public static void ShowInnerError(Exception e, string tag)
+        {
+            Console.WriteLine(tag + ": " + e);
+        }
+
         public static ObservableCollection<Item> SetItemMenuContent(List<Item> items)
         {
             List<Item> Brands = new List<Item>();
@@ -221,7 +229,7 @@ namespace CyreTo.Services
         /// id is absent from it. deleted is never set here and stays false. A null items list
         /// throws.
         /// </summary>
-        public static (bool, bool, bool) CheckIfOnlineHaveUpdates(ObservableCollection<Item> listViewItems, List<Item> items)
+        public static (bool bAdded, bool bDeleted, bool HasMoreItems) CheckIfOnlineHaveUpdates(ObservableCollection<Item> listViewItems, List<Item> items)
         {
             var bAdded = false;
             var bDeleted = false;

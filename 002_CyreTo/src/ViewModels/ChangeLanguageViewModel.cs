@@ -2,6 +2,7 @@ using CyreTo.AppResources;
 using CyreTo.Constants;
 using CyreTo.Contracts.Services.Data;
 using CyreTo.Contracts.Services.General;
+using CyreTo.Services;
 using CyreTo.ViewModels.Base;
 using Plugin.Multilingual;
 using System;

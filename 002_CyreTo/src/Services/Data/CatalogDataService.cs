@@ -63,7 +63,7 @@ namespace CyreTo.Services.Data
                 return cachedValue;
             }
 
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/products?fields=items[id,sku,name,price,status,visibility,created_at,updated_at,product_links,custom_attributes,type_id],search_criteria,total_count&searchCriteria[filter_groups][0][filters][0][field]=category_id&searchCriteria[filter_groups][0][filters][0][value]=38&searchCriteria[pageSize]=20";
             await _authenticationService.AuthenticateAdmin();
             var RootObjectItemList = await _genericRepository.GetAsync<RootObjectItemList>(builder.ToString(), Global.AdminToken);
@@ -83,7 +83,7 @@ namespace CyreTo.Services.Data
                     return cachedValue;
                 }
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/products?fields=items[id,sku,name,price,status,visibility,created_at,updated_at,product_links,custom_attributes,type_id],search_criteria,total_count&searchCriteria[filter_groups][0][filters][0][field]=category_id&searchCriteria[filter_groups][0][filters][0][value]=43&searchCriteria[pageSize]=10";
                 await _authenticationService.AuthenticateAdmin();
                 var RootObjectItemList = await Task.Run(() => _genericRepository.GetAsync<RootObjectItemList>(builder.ToString(), Global.AdminToken));
@@ -131,7 +131,7 @@ namespace CyreTo.Services.Data
             try
             {
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = ChildCategoriesUrlBuilder(arCatIds);
                 await _authenticationService.AuthenticateAdmin();
 
@@ -227,7 +227,7 @@ namespace CyreTo.Services.Data
 
             string UrlPathMain = UrlPath + UrlPath_Default;
 
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = UrlPathMain;
             await _authenticationService.AuthenticateAdmin();
 
@@ -409,7 +409,7 @@ namespace CyreTo.Services.Data
                     sToken = Global.GuestQuoteID;
                     sEndPoint = (new ApiConstants().Guest_AddToCart) + Global.GuestQuoteID + "/items";
                 }
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = sEndPoint;
                 var result = await _genericRepository.PostAsyncReturnString<AddToCartBundle>(builder.ToString(), addToCartBundle, sToken);
                 if (!string.IsNullOrEmpty(result))
@@ -552,7 +552,7 @@ namespace CyreTo.Services.Data
                     cartItemRootObject.cartItem.qty = x.Quantity;
                     cartItemRootObject.cartItem.quote_id = QuoteID;
 
-                    UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                    UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                     builder.Path = new ApiConstants().Users_AddToUserCart;
                     AddCartItemResult addCartItemResult = await _genericRepository.PostAsync<CartItemRootObject, AddCartItemResult>(builder.ToString(), cartItemRootObject, Global.UserProfile.UserToken);
                     addCartItemResultList.Add(addCartItemResult);
@@ -578,7 +578,7 @@ namespace CyreTo.Services.Data
             {
                 Global.GuestQuoteID = await GetGuestQouteID();
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Guest_AddToCart + Global.GuestQuoteID + "/items";
                 var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), "");
                 if (result != null)
@@ -610,7 +610,7 @@ namespace CyreTo.Services.Data
             {
                 await GetUserQouteID(UserToken);
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_GetUserCartItems;
                 var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), UserToken);
                 if (result != null)
@@ -640,7 +640,7 @@ namespace CyreTo.Services.Data
 
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/guest-carts/" + GuestQuoteID + "/totals";
                 var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), "");
                 if (result != null)
@@ -673,7 +673,7 @@ namespace CyreTo.Services.Data
                 var QuoteID = await GetUserQouteID(UserToken);
 
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/carts/" + QuoteID + "/totals";
                 var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), AdminToken);
                 if (result != null)
@@ -705,7 +705,7 @@ namespace CyreTo.Services.Data
             {
                 var QuoteID = await GetUserQouteID(UserToken);
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/carts/" + QuoteID + "/coupons/" + Coupon;
                 var result = await _genericRepository.PutAsyncReturnString<object>(builder.ToString(), null, AdminToken);
                 if (result != null && result.Replace("\"", "") == "true")
@@ -739,7 +739,7 @@ namespace CyreTo.Services.Data
                 cartItemRootObject.cartItem.qty = item.QuantityToAddToCart==0 ? 1: item.QuantityToAddToCart;
                 cartItemRootObject.cartItem.quote_id = Global.GuestQuoteID;
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Guest_AddToCart + Global.GuestQuoteID + "/items";
                 var result = await _genericRepository.PostAsyncReturnString<CartItemRootObject>(builder.ToString(), cartItemRootObject, "");
                 if (result != null)
@@ -782,7 +782,7 @@ namespace CyreTo.Services.Data
                 cartItemRootObject.cartItem.qty = item.QuantityToAddToCart==0 ? 1 : item.QuantityToAddToCart;
                 cartItemRootObject.cartItem.quote_id = QuoteID;
 
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_AddToUserCart;
                 var result = await _genericRepository.PostAsyncReturnString<CartItemRootObject>(builder.ToString(), cartItemRootObject, Global.UserProfile.UserToken);
                 if (result != null)
@@ -818,7 +818,7 @@ namespace CyreTo.Services.Data
             try
             {
                 Global.GuestQuoteID = await GetGuestQouteID();
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/guest-carts/" + Global.GuestQuoteID + "/items/" + ItemID;
                 string result = await _genericRepository.DeleteAsyncReturnString(builder.ToString(), "");
 
@@ -861,7 +861,7 @@ namespace CyreTo.Services.Data
 
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_DeleteUserCartItem + ItemID;
                 string result = await _genericRepository.DeleteAsyncReturnString(builder.ToString(), UserToken);
 
@@ -886,7 +886,7 @@ namespace CyreTo.Services.Data
             try
             {
                 Global.GuestQuoteID = await GetGuestQouteID();
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/guest-carts/" + Global.GuestQuoteID + "/items/" + itemMenu.CartItemID.ToString();
 
                 var updateCartItemRootObject = new UpdateCartItemRootObject();
@@ -923,7 +923,7 @@ namespace CyreTo.Services.Data
 
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_UpdateUserOnlineCartItemQty + itemMenu.CartItemID.ToString();
 
                 var updateCartItemRootObject = new UpdateCartItemRootObject();
@@ -959,14 +959,14 @@ namespace CyreTo.Services.Data
 
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_GetUserCartItems;
                 var items = await _genericRepository.GetAsync<List<GetUserCartItemsResult>>(builder.ToString(), UserToken);
                 int iTotalItemsToDeleteCount = items.Count();
                 int iDeletedItemsCount = 0;
                 items.ForEach(async x =>
                 {
-                    builder = new UriBuilder("https://www.shop.example/");
+                    builder = new UriBuilder(ApiConstants.BaseApiUrl);
                     builder.Path = new ApiConstants().Users_DeleteUserCartItem + x.item_id;
                     string result = await _genericRepository.DeleteAsync(builder.ToString(), UserToken);
                     if (result.Replace("\"", "") == "true")
@@ -993,7 +993,7 @@ namespace CyreTo.Services.Data
             string sResult = "";
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/carts/mine";
                 string result = await _genericRepository.PostAsyncReturnString<LoginModel>(builder.ToString(), null, UserToken);
                 if (!string.IsNullOrEmpty(result))
@@ -1024,7 +1024,7 @@ namespace CyreTo.Services.Data
                 else
                 {
                        //Get new Guest Qoute ID
-                        UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                        UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                         builder.Path = "rest/V1/guest-carts";
                         string result = await _genericRepository.PostAsyncReturnString<LoginModel>(builder.ToString(), null, "");
                         if (!string.IsNullOrEmpty(result))
@@ -1054,7 +1054,7 @@ namespace CyreTo.Services.Data
 
             ApiConstants apiConstants = new ApiConstants();
 
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = apiConstants.Item_GetBySku + sku;
 
             if (string.IsNullOrEmpty(Global.AdminToken))
@@ -1109,7 +1109,7 @@ namespace CyreTo.Services.Data
 
         public async Task<List<ItemDetails>> Item_GetConfigurableChildernBySku(string Sku)
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/configurable-products/" + Sku + "/children";
 
             if (!string.IsNullOrEmpty(Global.AdminToken))
@@ -1126,7 +1126,7 @@ namespace CyreTo.Services.Data
 
             ApiConstants apiConstants = new ApiConstants();
 
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = apiConstants.GetWebViewPageContent_Endpoint + (pageID);
 
             if (!string.IsNullOrEmpty(Global.AdminToken))
@@ -1217,7 +1217,7 @@ namespace CyreTo.Services.Data
         {
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.paytabs.com/");
+                UriBuilder builder = new UriBuilder(ApiConstants.PaymentApiUrl);
                 builder.Path = "apiv2/create_pay_page";
                 var result = await _genericRepository.PostAsyncAsFormDataReturnString(builder.ToString(), payTabPageData, "");
                 if (result != null)
@@ -1237,7 +1237,7 @@ namespace CyreTo.Services.Data
         {
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.paytabs.com/");
+                UriBuilder builder = new UriBuilder(ApiConstants.PaymentApiUrl);
                 builder.Path = "apiv2/verify_payment";
                 var result = await _genericRepository.PostAsyncAsFormDataReturnString(builder.ToString(), verifyPaymentData, "");
                 if (result != null)
@@ -1257,12 +1257,12 @@ namespace CyreTo.Services.Data
         {
             try
             {
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = "rest/V1/orders/" + orderId + "/comments";
                 var result = await _genericRepository.PostAsyncReturnString(builder.ToString(), orderChangeStatusData, Global.AdminToken);
                 if (result != null && result == "true")
                 {
-                    builder = new UriBuilder("https://www.shop.example/");
+                    builder = new UriBuilder(ApiConstants.BaseApiUrl);
                     builder.Path = "rest/V1/orders/" + orderId + "/emails";
                     result = await _genericRepository.PostAsyncReturnString(builder.ToString(), orderChangeStatusData, Global.AdminToken);
                 }
@@ -1299,7 +1299,7 @@ namespace CyreTo.Services.Data
                     },
                     useForShipping = true
                 };
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Guest_BillingAddress + Global.GuestQuoteID + "/billing-address";
                 var result = await _genericRepository.PostAsyncReturnString<BillingInformationRootObject>(builder.ToString(), billingInformationRootObject, "");
                 if (result != null)
@@ -1318,7 +1318,7 @@ namespace CyreTo.Services.Data
         public async Task<List<ShippingMethodResult>> GetShippingMethods_Guest()
         {
 
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = new ApiConstants().Users_GetShippingMethods_Guest + Global.GuestQuoteID + "/shipping-methods";
             List<ShippingMethodResult> orderTotalResult = null;
             var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), "");
@@ -1368,7 +1368,7 @@ namespace CyreTo.Services.Data
                         shipping_carrier_code = selectedAddress.carrier_code
                     }
                 };
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Guest_BillingAddress + Global.GuestQuoteID + "/shipping-information";
                 var result = await _genericRepository.PostAsyncReturnString<ShippingAddressRootObject2>(builder.ToString(), ShippingAddressRootObject2, Global.AdminToken);
                 if (result != null)
@@ -1410,7 +1410,7 @@ namespace CyreTo.Services.Data
                         }
                     }
                 };
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Guest_BillingAddress + Global.GuestQuoteID + "/payment-information";
                 var result = await _genericRepository.PostAsyncReturnString<PaymentInformationRootObject>(builder.ToString(), paymentInformationRootObject, Global.AdminToken);
                 if (result != null)
@@ -1451,7 +1451,7 @@ namespace CyreTo.Services.Data
                     },
                     useForShipping = true
                 };
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_BillingAddress;
                 var result = await _genericRepository.PostAsyncReturnString<BillingInformationRootObject>(builder.ToString(), billingInformationRootObject, Global.UserProfile?.UserToken);
                 if (result != null)
@@ -1469,7 +1469,7 @@ namespace CyreTo.Services.Data
 
         public async Task<List<ShippingMethodResult>> GetShippingMethods_User()
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = new ApiConstants().Users_GetShippingMethods;
             List<ShippingMethodResult> getShippingMethodResult = null;
             var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), Global.UserProfile?.UserToken);
@@ -1525,7 +1525,7 @@ namespace CyreTo.Services.Data
                         shipping_carrier_code = selectedAddress.carrier_code
                     }
                 };
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_SetShippingAddress;
                 var result = await _genericRepository.PostAsyncReturnString<ShippingAddressRootObject2>(builder.ToString(), ShippingAddressRootObject2, Global.UserProfile?.UserToken);
                 if (result != null)
@@ -1567,7 +1567,7 @@ namespace CyreTo.Services.Data
                         }
                     }
                 };
-                UriBuilder builder = new UriBuilder("https://www.shop.example/");
+                UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
                 builder.Path = new ApiConstants().Users_SetPaymentInformation;
                 var result = await _genericRepository.PostAsyncReturnString<PaymentInformationRootObject>(builder.ToString(), paymentInformationRootObject, Global.UserProfile?.UserToken);
                 if (result != null)
@@ -1586,7 +1586,7 @@ namespace CyreTo.Services.Data
 
         public async Task<string> GetUserPaymentURL()
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = new ApiConstants().Users_SetPaymentInformation;
 
             var paymentInformationRootObject = new PaymentMethodRootObject();
@@ -1596,7 +1596,7 @@ namespace CyreTo.Services.Data
 
             var normalResult = await _genericRepository.PostAsyncReturnString<PaymentMethodRootObject>(builder.ToString(), paymentInformationRootObject, Global.UserProfile.UserToken);
 
-            builder = new UriBuilder("https://www.shop.example/");
+            builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "knet/payment/makepayment/quate_id/" + normalResult.Replace("\"", "");
 
             var result = await _genericRepository.GetAsync<UserPaymentURLResult>(builder.ToString(), Global.UserProfile.UserToken);
@@ -1608,7 +1608,7 @@ namespace CyreTo.Services.Data
         {
             try
             {
-                UriBuilder builder = new UriBuilder("https://restcountries.eu/");
+                UriBuilder builder = new UriBuilder(ApiConstants.CountryApiUrl);
                 builder.Path = "rest/v2/alpha/" + code;
 
                 var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), "");
@@ -1627,7 +1627,7 @@ namespace CyreTo.Services.Data
 
         public async Task<OrderHistoryResult> LoadUserOrderHistory()
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/orders?searchCriteria[filter_groups][0][filters][0][field]=customer_id&searchCriteria[filter_groups][0][filters][0][value]=" + Global.UserProfile.UserId.ToString() + "&searchCriteria[filter_groups][0][filters][0][condition_type]=eq&searchCriteria[filter_groups][1][filters][0][field]=status&searchCriteria[filter_groups][1][filters][0][value]=complete&searchCriteria[filter_groups][1][filters][0][condition_type]=eq";
 
             try
@@ -1644,7 +1644,7 @@ namespace CyreTo.Services.Data
 
         public async Task<OrderHistoryResult> LoadUserOrderCurrent()
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/orders?searchCriteria[filter_groups][0][filters][0][field]=customer_id&searchCriteria[filter_groups][0][filters][0][value]=" + Global.UserProfile.UserId.ToString() + "&searchCriteria[filter_groups][0][filters][0][condition_type]=eq&searchCriteria[filter_groups][1][filters][0][field]=status&searchCriteria[filter_groups][1][filters][0][value]=complete,pending_payment,canceled,closed&searchCriteria[filter_groups][1][filters][0][condition_type]=nin";
 
             try
@@ -1661,7 +1661,7 @@ namespace CyreTo.Services.Data
 
         public async Task<OrderTrackResult> LoadUserOrderTrack(int? itemEntityId)
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/shipments?searchCriteria[filter_groups][2][filters][1][field]=order_id&searchCriteria[filter_groups][2][filters][1][value]=" + itemEntityId + "&searchCriteria[filter_groups][2][filters][1][condition_type]=eq";
             try
             {
@@ -1676,7 +1676,7 @@ namespace CyreTo.Services.Data
         }
         public async Task<string> LoadUserReOrder(int? itemEntityId)
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/reorder/" + itemEntityId;
             try
             {
@@ -1691,7 +1691,7 @@ namespace CyreTo.Services.Data
         }
         public async Task<List<PaymentMethodResult>> GetPaymentMethods()
         {
-            UriBuilder builder = new UriBuilder("https://www.shop.example/");
+            UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = new ApiConstants().Cart_GetPaymentMethods + Global.GuestQuoteID + "/payment-methods";
             var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), Global.AdminToken);
             if (result != null)
