@@ -50,9 +50,6 @@ namespace CyreTo.Services.General
             }
 
             Global.UserProfile.UserId = customer.id;
-            Global.UserProfile.FirstName = customer.firstname;
-            Global.UserProfile.LastName = customer.lastname;
-            Global.UserProfile.Email = customer.email;
             return customer;
         }
 
@@ -127,7 +124,7 @@ namespace CyreTo.Services.General
 
         private async Task<string> AuthenticateUser(string endpoint, string userName, string password)
         {
-            return await _genericRepository.PostAsyncReturnString(Url(endpoint), new LoginModel { username = userName, password = password }, "");
+            return await _genericRepository.PostAsyncReturnString(Url(endpoint), new { username = userName, password }, "");
         }
 
         private static string Url(string path)
