@@ -68,11 +68,12 @@ namespace Android.Host
                 return;
             }
             o.Add("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
+            // Toolbar items show in the navigation bar, when the page has one.
             List<ToolbarItem> tools = page.ToolbarItems.Where(t => t.IsEnabled).ToList();
-            if (tools.Count > 0)
+            if (tools.Count > 0 && page.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page))
             {
                 o.Add("Toolbar: " + string.Join("  ", tools.Select(t =>
-                    Number(new Target { Tap = ((IMenuItemController)t).Activate }) + (t.Text ?? Short(t.IconImageSource)))));
+                    Number(new Target { Tap = ((IMenuItemController)t).Activate }) + (string.IsNullOrEmpty(t.Text) ? Short(t.IconImageSource) : t.Text))));
             }
             if (page is ContentPage content)
             {
@@ -87,6 +88,8 @@ namespace Android.Host
                 return;
             }
             Platform.EnsureRenderer(view, _context);
+            TapGestureRecognizer tap = view.IsEnabled ? view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault() : null;
+            string number = tap == null ? "" : Number(new Target { Tap = () => tap.SendTapped(view) });
             int start = o.Count;
             switch (view)
             {
@@ -129,10 +132,8 @@ namespace Android.Host
                     Children(view, o);
                     break;
             }
-            TapGestureRecognizer tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-            if (tap != null && view.IsEnabled)
+            if (number != "")
             {
-                string number = Number(new Target { Tap = () => tap.SendTapped(view) });
                 if (o.Count == start)
                 {
                     o.Add(number + "(tap)");
