@@ -105,7 +105,7 @@ namespace Android.Host
                     o.Add((entry.IsEnabled && !entry.IsReadOnly ? Number(new Target { Type = value => Type(entry, value) }) : "") + $"Entry {entry.Placeholder}: {text}");
                     break;
                 case Switch toggle:
-                    o.Add(Number(new Target { Toggle = () => toggle.IsToggled = !toggle.IsToggled }) + "Switch: " + (toggle.IsToggled ? "on" : "off"));
+                    o.Add((toggle.IsEnabled ? Number(new Target { Toggle = () => toggle.IsToggled = !toggle.IsToggled }) : "") + "Switch: " + (toggle.IsToggled ? "on" : "off"));
                     break;
                 case Picker picker:
                     Picker(picker, o);
