@@ -60,7 +60,7 @@ namespace Android.Host
         /// </summary>
         public static async Task<Screen> Launch(Assembly apk, Bundle extras = null)
         {
-            if (Current != null && !Current.IsClosed)
+            if (Current != null)
             {
                 await Current.Close();
             }
