@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
-using CyreTo.Constants;
 using CyreTo.Contracts.Repository;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -15,6 +14,8 @@ namespace CyreTo.Repository
 {
     public class GenericRepository : IGenericRepository
     {
+        private static readonly HttpClient _httpClient = new HttpClient();
+
         public async Task<T> GetAsync<T>(string uri, string authToken = "")
         {
             var response = await SendAsync(HttpMethod.Get, uri, null, authToken).ConfigureAwait(false);
@@ -69,7 +70,7 @@ namespace CyreTo.Repository
         /// Callers put "path?query" into UriBuilder.Path, which escapes the '?' as "%3F": the
         /// first "%3F" is turned back into '?', the rest is sent as UriBuilder left it.
         /// </summary>
-        public static string RequestUri(string uri)
+        private static string RequestUri(string uri)
         {
             var index = uri.IndexOf("%3F", StringComparison.Ordinal);
             return index < 0 ? uri : uri.Substring(0, index) + "?" + uri.Substring(index + 3);
@@ -82,15 +83,13 @@ namespace CyreTo.Repository
 
         private static Task<HttpResponseMessage> SendAsync(HttpMethod method, string uri, HttpContent content, string authToken)
         {
-            Global.httpClient = Global.httpClient ?? new HttpClient();
-
             var request = new HttpRequestMessage(method, RequestUri(uri)) { Content = content };
             if (!string.IsNullOrEmpty(authToken))
             {
                 request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", authToken);
             }
 
-            return Global.httpClient.SendAsync(request);
+            return _httpClient.SendAsync(request);
         }
 
         private async Task<string> SendReturnStringAsync(HttpMethod method, string uri, HttpContent content, string authToken)
