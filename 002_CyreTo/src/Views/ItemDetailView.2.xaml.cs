@@ -100,11 +100,15 @@ namespace CyreTo.Views
             // Item details
             mainLayout.SetBinding(IsEnabledProperty, "IsEnabled");
 
-            var imageRotator = new CarouselView();
+            var imageRotator = new CarouselView { ItemTemplate = CreateImageTemplate(), HeightRequest = 300 };
             // The carousel takes its images from SelectedItem, while its position comes from a
             // separate view-model property.
             imageRotator.SetBinding(CardsView.ItemsSourceProperty, "SelectedItem.ImageCollection");
             imageRotator.SetBinding(CardsView.SelectedIndexProperty, "RotatorSelectedIndex");
+            // A tap on the images shows them full screen.
+            var imageTap = new TapGestureRecognizer();
+            imageTap.SetBinding(TapGestureRecognizer.CommandProperty, "ZoomCommand");
+            imageRotator.GestureRecognizers.Add(imageTap);
 
             var nameLabel = new Label();
             nameLabel.SetBinding(Label.TextProperty, "SelectedItem.Name");
@@ -124,12 +128,26 @@ namespace CyreTo.Views
             priceLabel.SetBinding(Label.TextProperty, "SelectedItem.PriceFormatted");
 
             var bundleLayout = new StackLayout();
-            // The bundle and configurable-image sections are created empty here, so their
-            // visibility flags only decide whether an empty area is shown.
+            // The bundle section picks the left and right lens options, the configurable section
+            // the product's variant.
             bundleLayout.SetBinding(IsVisibleProperty, "IsBundleItem");
+            var leftPicker = new Picker { ItemDisplayBinding = new Binding("sku") };
+            leftPicker.SetBinding(Picker.TitleProperty, "SelectedItem.LeftPrescription");
+            leftPicker.SetBinding(Picker.ItemsSourceProperty, "SelectedItem.ProductLinksLeft");
+            leftPicker.SetBinding(Picker.SelectedIndexProperty, "SelectedItem.ProductLinksLeftIndex", BindingMode.TwoWay);
+            var rightPicker = new Picker { ItemDisplayBinding = new Binding("sku") };
+            rightPicker.SetBinding(Picker.TitleProperty, "SelectedItem.RightPrescription");
+            rightPicker.SetBinding(Picker.ItemsSourceProperty, "SelectedItem.ProductLinksRight");
+            rightPicker.SetBinding(Picker.SelectedIndexProperty, "SelectedItem.ProductLinksRightIndex", BindingMode.TwoWay);
+            bundleLayout.Children.Add(leftPicker);
+            bundleLayout.Children.Add(rightPicker);
 
             var configurableImagesLayout = new StackLayout();
             configurableImagesLayout.SetBinding(IsVisibleProperty, "IsConfigurableImagesVisible");
+            var variantPicker = new Picker { ItemDisplayBinding = new Binding("name") };
+            variantPicker.SetBinding(Picker.ItemsSourceProperty, "ConfigurableChildren");
+            variantPicker.SetBinding(Picker.SelectedItemProperty, "SelectedConfigurableChild", BindingMode.TwoWay);
+            configurableImagesLayout.Children.Add(variantPicker);
 
             var minusButton = new Button { Text = "-" };
             minusButton.SetBinding(IsEnabledProperty, "IsEnabled");

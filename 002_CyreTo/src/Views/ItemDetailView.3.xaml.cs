@@ -24,8 +24,8 @@ namespace CyreTo.Views
 		{
 			// The gallery opens only with two or more images, so taps on a single photo or before
 			// images load do nothing.
-			if (viewModel != null && viewModel.Images != null && viewModel.Images.Count  > 1)
-				viewModel.ImagesRotatorView.OpenFullscreenGallery();
+			if (viewModel != null && viewModel.SelectedItem?.ImageCollection != null && viewModel.SelectedItem.ImageCollection.Count  > 1)
+				viewModel.ZoomCommand.Execute(null);
 		}
 
 		static DataTemplate CreateImageTemplate()
