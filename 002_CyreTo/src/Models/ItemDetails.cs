@@ -36,6 +36,9 @@ namespace CyreTo.Models
 
     public class ProductLink
     {
+        public string id { get; set; }
+        public string sku { get; set; }
+        public int option_id { get; set; }
         public bool is_default { get; set; }
     }
 

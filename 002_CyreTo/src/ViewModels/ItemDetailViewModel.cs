@@ -286,8 +286,29 @@ namespace CyreTo.ViewModels
                 ? await _catalogDataService.GetUserQouteID(Global.UserProfile.UserToken)
                 : await _catalogDataService.GetGuestQouteID();
 
-            // BUNDLE_BODY
-            AddToCartBundleResult result = await _catalogDataService.SaveCartBundleItem(new AddToCartBundle());
+            // One choice per option: the left lens link, then the right.
+            List<AddToCartBundleOption> options = new[]
+                {
+                    item.ProductLinksLeft?.ElementAtOrDefault(item.ProductLinksLeftIndex),
+                    item.ProductLinksRight?.ElementAtOrDefault(item.ProductLinksRightIndex)
+                }
+                .Where(x => x != null)
+                .Select(x => new AddToCartBundleOption { option_id = x.option_id, option_qty = 1, option_selections = new List<int> { Convert.ToInt32(x.id) } })
+                .ToList();
+
+            AddToCartBundleResult result = await _catalogDataService.SaveCartBundleItem(new AddToCartBundle
+            {
+                cartItem = new AddToCartBundleItem
+                {
+                    sku = item.Sku,
+                    qty = item.QuantityToAddToCart == 0 ? 1 : item.QuantityToAddToCart,
+                    quote_id = quoteId,
+                    product_option = new AddToCartBundleProductOption
+                    {
+                        extension_attributes = new AddToCartBundleExtensionAttributes { bundle_options = options }
+                    }
+                }
+            });
             if (result == null)
                 return null;
 
