@@ -72,10 +72,10 @@ namespace CyreTo.Views
             solutionPlusButton.SetBinding(Button.CommandProperty, "SolutionPlusCommand");
             solutionPlusButton.SetBinding(Button.CommandParameterProperty, ".");
 
-            var solutionAddToCartButton = new Button();
+            var solutionAddToCartButton = new Button { ImageSource = "add_to_cart2", Text = AppResources.Resources.TabTextCart };
             solutionAddToCartButton.SetBinding(Button.CommandProperty, "SolutionAddToCartCommand");
 
-            var solutionCloseButton = new Button();
+            var solutionCloseButton = new Button { Text = AppResources.Resources.ContinueShopping };
             solutionCloseButton.SetBinding(Button.CommandProperty, "SolutionCloseCommand");
 
             // The order of the children sets the order from top to bottom in the popup.
@@ -117,9 +117,9 @@ namespace CyreTo.Views
             stockLabel.SetBinding(Label.TextProperty, "SelectedItem.AvailableInStock");
 
             var stockStatusLabel = new Label();
-            // This label and the stock label above both show AvailableInStock unchanged, because
-            // neither binding has a converter or a format.
-            stockStatusLabel.SetBinding(Label.TextProperty, "SelectedItem.AvailableInStock");
+            // Helper fills either AvailableInStock or OutOfStock and leaves the other empty, so
+            // one of the two stock labels shows.
+            stockStatusLabel.SetBinding(Label.TextProperty, "SelectedItem.OutOfStock");
 
             var shortDescriptionLabel = new Label();
             shortDescriptionLabel.SetBinding(Label.TextProperty, "SelectedItem.ShortDescription");
@@ -165,7 +165,7 @@ namespace CyreTo.Views
             var descriptionLabel = new Label();
             descriptionLabel.SetBinding(Label.TextProperty, "SelectedItem.Description");
 
-            var addToCartButton = new Button();
+            var addToCartButton = new Button { ImageSource = "add_to_cart2", Text = AppResources.Resources.TabTextCart };
             addToCartButton.SetBinding(Button.CommandProperty, "AddToCartCommand");
 
             // Children are added in display order, so moving a line moves that control on screen.
