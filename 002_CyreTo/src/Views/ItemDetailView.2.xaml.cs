@@ -186,9 +186,7 @@ namespace CyreTo.Views
             mainLayout.Children.Add(addToCartButton);
 
             // Top bar
-            var cartToolbarItem = new ToolbarItem();
-            // The cart toolbar item gets its command from the binding alone and has no text or
-            // icon set in this method.
+            var cartToolbarItem = new ToolbarItem { IconImageSource = "icon_top_bar_cart" };
             cartToolbarItem.SetBinding(MenuItem.CommandProperty, "GoToCartTopBarCommand");
             ToolbarItems.Add(cartToolbarItem);
         }
