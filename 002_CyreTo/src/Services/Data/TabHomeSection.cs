@@ -20,18 +20,13 @@ namespace CyreTo.Services.Data
     /// The home tab: the banner carousel and the top categories, both read from the category tree
     /// that LoadDataHomeBanner keeps in Global.ParentChildCategoryList.
     /// </summary>
-    public class TabHomeSection : BaseService, ITabHomeSection
+    public class TabHomeSection : TabSection, ITabHomeSection
     {
         #region Fields
         private readonly ICatalogDataService _catalogDataService;
         private readonly IDialogService _dialogService;
         private readonly IConnectionService _connectionService;
         private readonly INavigationService _navigationService;
-        private string name;
-        private string normalIcon;
-        private string selectedIcon;
-        private string icon;
-        private bool isSelected;
         private ObservableCollection<RotatorModel> imageCollection;
         private int currentIndex;
         private ObservableCollection<Item> listViewItems;
@@ -143,14 +138,13 @@ namespace CyreTo.Services.Data
         }
 
         /// <summary>
-        /// As HomeViewModel: shows selectedIcon while selected. The home tab on a details page's
-        /// tab bar goes back to the home page.
+        /// The home tab on a details page's tab bar goes back to the home page.
         /// </summary>
-        private async void OnIsSelectedChanged()
+        protected override async void OnIsSelectedChanged()
         {
-            Icon = isSelected ? selectedIcon : normalIcon;
+            base.OnIsSelectedChanged();
 
-            if (isSelected && Global.IsTabDetailsPage && Global.homeViewModel?.tabHomeSection != this)
+            if (IsSelected && Global.IsTabDetailsPage && Global.homeViewModel?.tabHomeSection != this)
             {
                 Helper.SelectHomeTabByIndex(MainTab.Home);
                 await _navigationService.PopToRootAsync();
@@ -159,8 +153,6 @@ namespace CyreTo.Services.Data
         #endregion
 
         #region Properties
-        public HomeViewModel homeViewModel { get; set; }
-
         public ObservableCollection<RotatorModel> ImageCollection
         {
             get => imageCollection;
@@ -188,72 +180,6 @@ namespace CyreTo.Services.Data
             {
                 listViewItems = value;
                 OnPropertyChanged(nameof(ListViewItems));
-            }
-        }
-
-        public string Name
-        {
-            get => name;
-            set
-            {
-                if (name != value)
-                {
-                    name = value;
-                    OnPropertyChanged(nameof(Name));
-                }
-            }
-        }
-
-        public string NormalIcon
-        {
-            get => normalIcon;
-            set
-            {
-                if (normalIcon != value)
-                {
-                    normalIcon = value;
-                    OnIsSelectedChanged();
-                }
-            }
-        }
-
-        public string SelectedIcon
-        {
-            get => selectedIcon;
-            set
-            {
-                if (selectedIcon != value)
-                {
-                    selectedIcon = value;
-                    OnIsSelectedChanged();
-                }
-            }
-        }
-
-        public string Icon
-        {
-            get => icon;
-            set
-            {
-                if (icon != value)
-                {
-                    icon = value;
-                    OnPropertyChanged(nameof(Icon));
-                }
-            }
-        }
-
-        public bool IsSelected
-        {
-            get => isSelected;
-            set
-            {
-                if (isSelected != value)
-                {
-                    isSelected = value;
-                    OnPropertyChanged(nameof(IsSelected));
-                    OnIsSelectedChanged();
-                }
             }
         }
         #endregion

@@ -20,17 +20,12 @@ namespace CyreTo.Services.Data
     /// The promotion tab: the products of the "what's new" category, paged like
     /// FilterItemsViewModel's list and loaded each time the tab is selected.
     /// </summary>
-    public class TabPromotionSection : BaseService, ITabPromotionSection
+    public class TabPromotionSection : TabSection, ITabPromotionSection
     {
         #region Fields
         private readonly ICatalogDataService _catalogDataService;
         private readonly IDialogService _dialogService;
         private readonly INavigationService _navigationService;
-        private string name;
-        private string normalIcon;
-        private string selectedIcon;
-        private string icon;
-        private bool isSelected;
         private bool isRefreshing;
         private bool isBusy;
         private bool bLastPage;
@@ -158,14 +153,14 @@ namespace CyreTo.Services.Data
         }
 
         /// <summary>
-        /// As HomeViewModel: shows selectedIcon while selected. Selecting the tab loads its list;
-        /// on a details page's tab bar it goes back to the home page's promotion tab instead.
+        /// Selecting the tab loads its list; on a details page's tab bar it goes back to the home
+        /// page's promotion tab instead.
         /// </summary>
-        private async void OnIsSelectedChanged()
+        protected override async void OnIsSelectedChanged()
         {
-            Icon = isSelected ? selectedIcon : normalIcon;
+            base.OnIsSelectedChanged();
 
-            if (!isSelected)
+            if (!IsSelected)
                 return;
 
             if (Global.IsTabDetailsPage && Global.homeViewModel?.tabPromotionSection != this)
@@ -181,8 +176,6 @@ namespace CyreTo.Services.Data
         #endregion
 
         #region Properties
-        public HomeViewModel homeViewModel { get; set; }
-
         public ObservableCollection<Item> ListViewItems
         {
             get => listViewItems;
@@ -210,72 +203,6 @@ namespace CyreTo.Services.Data
             {
                 isRefreshing = value;
                 OnPropertyChanged(nameof(IsRefreshing));
-            }
-        }
-
-        public string Name
-        {
-            get => name;
-            set
-            {
-                if (name != value)
-                {
-                    name = value;
-                    OnPropertyChanged(nameof(Name));
-                }
-            }
-        }
-
-        public string NormalIcon
-        {
-            get => normalIcon;
-            set
-            {
-                if (normalIcon != value)
-                {
-                    normalIcon = value;
-                    OnIsSelectedChanged();
-                }
-            }
-        }
-
-        public string SelectedIcon
-        {
-            get => selectedIcon;
-            set
-            {
-                if (selectedIcon != value)
-                {
-                    selectedIcon = value;
-                    OnIsSelectedChanged();
-                }
-            }
-        }
-
-        public string Icon
-        {
-            get => icon;
-            set
-            {
-                if (icon != value)
-                {
-                    icon = value;
-                    OnPropertyChanged(nameof(Icon));
-                }
-            }
-        }
-
-        public bool IsSelected
-        {
-            get => isSelected;
-            set
-            {
-                if (isSelected != value)
-                {
-                    isSelected = value;
-                    OnPropertyChanged(nameof(IsSelected));
-                    OnIsSelectedChanged();
-                }
             }
         }
         #endregion
