@@ -72,10 +72,10 @@ namespace CyreTo.Views
             solutionPlusButton.SetBinding(Button.CommandProperty, "SolutionPlusCommand");
             solutionPlusButton.SetBinding(Button.CommandParameterProperty, ".");
 
-            var solutionAddToCartButton = new Button();
+            var solutionAddToCartButton = new Button { ImageSource = "add_to_cart2", Text = AppResources.Resources.TabTextCart };
             solutionAddToCartButton.SetBinding(Button.CommandProperty, "SolutionAddToCartCommand");
 
-            var solutionCloseButton = new Button();
+            var solutionCloseButton = new Button { Text = AppResources.Resources.ContinueShopping };
             solutionCloseButton.SetBinding(Button.CommandProperty, "SolutionCloseCommand");
 
             // The order of the children sets the order from top to bottom in the popup.
@@ -100,11 +100,15 @@ namespace CyreTo.Views
             // Item details
             mainLayout.SetBinding(IsEnabledProperty, "IsEnabled");
 
-            var imageRotator = new CarouselView();
+            var imageRotator = new CarouselView { ItemTemplate = CreateImageTemplate(), HeightRequest = 300 };
             // The carousel takes its images from SelectedItem, while its position comes from a
             // separate view-model property.
             imageRotator.SetBinding(CardsView.ItemsSourceProperty, "SelectedItem.ImageCollection");
             imageRotator.SetBinding(CardsView.SelectedIndexProperty, "RotatorSelectedIndex");
+            // A tap on the images shows them full screen.
+            var imageTap = new TapGestureRecognizer();
+            imageTap.SetBinding(TapGestureRecognizer.CommandProperty, "ZoomCommand");
+            imageRotator.GestureRecognizers.Add(imageTap);
 
             var nameLabel = new Label();
             nameLabel.SetBinding(Label.TextProperty, "SelectedItem.Name");
@@ -113,9 +117,9 @@ namespace CyreTo.Views
             stockLabel.SetBinding(Label.TextProperty, "SelectedItem.AvailableInStock");
 
             var stockStatusLabel = new Label();
-            // This label and the stock label above both show AvailableInStock unchanged, because
-            // neither binding has a converter or a format.
-            stockStatusLabel.SetBinding(Label.TextProperty, "SelectedItem.AvailableInStock");
+            // Helper fills either AvailableInStock or OutOfStock and leaves the other empty, so
+            // one of the two stock labels shows.
+            stockStatusLabel.SetBinding(Label.TextProperty, "SelectedItem.OutOfStock");
 
             var shortDescriptionLabel = new Label();
             shortDescriptionLabel.SetBinding(Label.TextProperty, "SelectedItem.ShortDescription");
@@ -124,12 +128,26 @@ namespace CyreTo.Views
             priceLabel.SetBinding(Label.TextProperty, "SelectedItem.PriceFormatted");
 
             var bundleLayout = new StackLayout();
-            // The bundle and configurable-image sections are created empty here, so their
-            // visibility flags only decide whether an empty area is shown.
+            // The bundle section picks the left and right lens options, the configurable section
+            // the product's variant.
             bundleLayout.SetBinding(IsVisibleProperty, "IsBundleItem");
+            var leftPicker = new Picker { ItemDisplayBinding = new Binding("sku") };
+            leftPicker.SetBinding(Picker.TitleProperty, "SelectedItem.LeftPrescription");
+            leftPicker.SetBinding(Picker.ItemsSourceProperty, "SelectedItem.ProductLinksLeft");
+            leftPicker.SetBinding(Picker.SelectedIndexProperty, "SelectedItem.ProductLinksLeftIndex", BindingMode.TwoWay);
+            var rightPicker = new Picker { ItemDisplayBinding = new Binding("sku") };
+            rightPicker.SetBinding(Picker.TitleProperty, "SelectedItem.RightPrescription");
+            rightPicker.SetBinding(Picker.ItemsSourceProperty, "SelectedItem.ProductLinksRight");
+            rightPicker.SetBinding(Picker.SelectedIndexProperty, "SelectedItem.ProductLinksRightIndex", BindingMode.TwoWay);
+            bundleLayout.Children.Add(leftPicker);
+            bundleLayout.Children.Add(rightPicker);
 
             var configurableImagesLayout = new StackLayout();
             configurableImagesLayout.SetBinding(IsVisibleProperty, "IsConfigurableImagesVisible");
+            var variantPicker = new Picker { ItemDisplayBinding = new Binding("name") };
+            variantPicker.SetBinding(Picker.ItemsSourceProperty, "ConfigurableChildren");
+            variantPicker.SetBinding(Picker.SelectedItemProperty, "SelectedConfigurableChild", BindingMode.TwoWay);
+            configurableImagesLayout.Children.Add(variantPicker);
 
             var minusButton = new Button { Text = "-" };
             minusButton.SetBinding(IsEnabledProperty, "IsEnabled");
@@ -147,7 +165,7 @@ namespace CyreTo.Views
             var descriptionLabel = new Label();
             descriptionLabel.SetBinding(Label.TextProperty, "SelectedItem.Description");
 
-            var addToCartButton = new Button();
+            var addToCartButton = new Button { ImageSource = "add_to_cart2", Text = AppResources.Resources.TabTextCart };
             addToCartButton.SetBinding(Button.CommandProperty, "AddToCartCommand");
 
             // Children are added in display order, so moving a line moves that control on screen.
@@ -168,9 +186,7 @@ namespace CyreTo.Views
             mainLayout.Children.Add(addToCartButton);
 
             // Top bar
-            var cartToolbarItem = new ToolbarItem();
-            // The cart toolbar item gets its command from the binding alone and has no text or
-            // icon set in this method.
+            var cartToolbarItem = new ToolbarItem { IconImageSource = "icon_top_bar_cart" };
             cartToolbarItem.SetBinding(MenuItem.CommandProperty, "GoToCartTopBarCommand");
             ToolbarItems.Add(cartToolbarItem);
         }
