@@ -37,6 +37,8 @@ namespace CyreTo.Constants
         private const string DemoUrl = "";
         public const string AdminUserName = "apiuser";
         public const string AdminPassword = "<ADMIN_PASSWORD>";
+        public const string PayTabsMerchantEmail = "<PAYTABS_MERCHANT_EMAIL>";
+        public const string PayTabsSecretKey = "<PAYTABS_SECRET_KEY>";
                
         public const int MainCategory = 66;
 

@@ -276,6 +276,18 @@ namespace CyreTo.Services
             list?.Clear();
         }
 
+        /// <summary>
+        /// Formats an amount the way SetItemMenuContent formats prices, in the current currency.
+        /// </summary>
+        public static string FormatPrice(double price)
+        {
+            if (CurrentCurrency == "Dollar")
+            {
+                return " " + string.Format("{0:#.00}", price * CurrentRate) + " " + Resources.CurrencyDollar;
+            }
+            return " " + string.Format("{0:#.00}", price) + " " + Resources.Currency;
+        }
+
         public static Item SetItemDetails(ItemDetails itemDetails)
         {
             Item item = new Item();

@@ -277,7 +277,8 @@ namespace CyreTo.ViewModels
                                 default_shipping = addressDetails.IsDefaultAddressChecked,
                                 default_billing = addressDetails.IsDefaultAddressChecked,
                                 fullname = addressDetails.FirstName + " " + addressDetails.LastName,
-                                address = addressDetails.City + " - " + addressDetails.Street + " - " + CountryCode + " " + addressDetails.Telephone
+                                address = addressDetails.City + " - " + addressDetails.Street + " - " + CountryCode + " " + addressDetails.Telephone,
+                                email = addressDetails.Email?.Trim()
                             };
 
                             Global.GuestAddress = address;

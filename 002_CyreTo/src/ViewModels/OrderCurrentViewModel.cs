@@ -25,7 +25,7 @@ namespace CyreTo.ViewModels
     {
         private readonly IAuthenticationService _authenticationService;
         private readonly ISettingsService _settingsService;
-        private readonly ICatalogDataService _catalogDataService;
+        protected readonly ICatalogDataService _catalogDataService;
 
         /// <summary>
         /// Commands look up the full order here by the row's Id, so it must come from the same load
@@ -128,10 +128,18 @@ namespace CyreTo.ViewModels
             await LoadData();
         }
 
+        /// <summary>
+        /// The orders this list shows; OrderHistoryViewModel shows the completed ones instead.
+        /// </summary>
+        protected virtual Task<OrderHistoryResult> LoadOrders()
+        {
+            return _catalogDataService.LoadUserOrderCurrent();
+        }
+
         public async Task LoadData()
         {
             DisplayProgressPopup = true;
-            orderHistoryResult = await _catalogDataService.LoadUserOrderCurrent();
+            orderHistoryResult = await LoadOrders();
             if (orderHistoryResult != null)
             {
                 // A new collection replaces the old list, so a reload never keeps stale rows.

@@ -151,6 +151,43 @@ namespace CyreTo.ViewModels
             DisplayProgressPopup = false;
         }
 
+        public ICommand CancelPopupCommand =>
+            new Command(OnCancelPopupCommand);
+
+        private void OnCancelPopupCommand()
+        {
+            DisplayPopup = false;
+        }
+
+        public ICommand AcceptPopupCommand =>
+            new Command(OnAcceptPopupCommand);
+
+        private async void OnAcceptPopupCommand()
+        {
+            if (!IsFormValidUpdatePassword())
+                return;
+
+            if (!base._connectionService.IsConnected)
+            {
+                await _dialogService.ShowDialog(Resources.CheckInternetConnection, "", Resources.OK);
+                return;
+            }
+            DisplayProgressPopup = true;
+            bool result = await _authenticationService.ChangeUserPassword(OldPassword, Password);
+            DisplayProgressPopup = false;
+
+            if (result)
+            {
+                // The popup closes only on success; on failure it stays open for another try.
+                DisplayPopup = false;
+                await _dialogService.ShowDialog(Resources.DataUpdated, "", Resources.OK);
+            }
+            else
+            {
+                await _dialogService.ShowDialog(Resources.FaildTryAgain, "Error", Resources.OK);
+            }
+        }
+
         public bool IsNewsletterChecked { get; set; } = false;
 
         private string EmailTemp = "";

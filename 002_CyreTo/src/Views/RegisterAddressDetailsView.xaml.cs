@@ -1,9 +1,11 @@
 namespace CyreTo.Views
 {
-	using System.Diagnostics;
 	using System.Runtime.CompilerServices;
 	using Akavache;
+	using CyreTo.Services;
+	using CyreTo.Utility;
 	using CyreTo.ViewModels;
+	using CyreTo.Views.Shared;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
@@ -13,12 +15,21 @@ namespace CyreTo.Views
 		private AbsoluteLayout rootLayout;
 		private StackLayout mainLayout;
 
+		public RegisterAddressDetailsView()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Builds the page in code; binding paths are plain strings resolved against the
 		/// BindingContext at runtime, so a misspelled path silently shows nothing.
 		/// </summary>
 		private void InitializeComponent()
 		{
+			SetBinding(VisualElement.FlowDirectionProperty, new Binding(".", source: Helper.FlowDirection));
+			SetValue(ViewModelLocator.AutoWireViewModelProperty, true);
+			SetValue(NavigationPage.HasNavigationBarProperty, false);
+
 			mainLayout = new StackLayout { Padding = new Thickness(20), Spacing = 10 };
 
 			mainLayout.Children.Add(CreateEntry("First name", "addressDetails.FirstName", Keyboard.Text));
@@ -33,18 +44,29 @@ namespace CyreTo.Views
 			telephoneLayout.Children.Add(telephoneEntry);
 			mainLayout.Children.Add(telephoneLayout);
 
+			// Only a guest enters an e-mail; a signed-in user's comes from the profile.
+			var guestOnly = new Binding("IsUserLoggedIn", converter: (IValueConverter)Application.Current.Resources["InverseBooleanConverter"]);
 			var emailLabel = new Label { Text = "Email" };
-			emailLabel.SetBinding(VisualElement.IsVisibleProperty, "IsUserLoggedIn");
+			emailLabel.SetBinding(VisualElement.IsVisibleProperty, guestOnly);
 			mainLayout.Children.Add(emailLabel);
 			var emailEntry = new Entry { Placeholder = "Email", Keyboard = Keyboard.Email };
-			emailEntry.SetBinding(VisualElement.IsVisibleProperty, "IsUserLoggedIn");
+			emailEntry.SetBinding(VisualElement.IsVisibleProperty, guestOnly);
 			emailEntry.SetBinding(Entry.TextProperty, "addressDetails.Email");
 			mainLayout.Children.Add(emailEntry);
+
+			// Picking a country loads its zones and calling code.
+			var countryPicker = new Picker { Title = "Country", ItemDisplayBinding = new Binding("Name") };
+			countryPicker.SetBinding(Picker.ItemsSourceProperty, "CountryDataCollection");
+			countryPicker.SetBinding(Picker.SelectedItemProperty, "SelectedCountryItemData", BindingMode.TwoWay);
+			countryPicker.SelectedIndexChanged += (sender, e) => ((CartAddressEditViewModel)BindingContext).CountrySelectedCommand.Execute(null);
+			mainLayout.Children.Add(countryPicker);
 
 			var zoneLabel = new Label { Text = "Zone" };
 			zoneLabel.SetBinding(VisualElement.IsVisibleProperty, "IsZoneDataCollectionHaveItems");
 			mainLayout.Children.Add(zoneLabel);
-			var zonePicker = new Picker { Title = "Zone" };
+			var zonePicker = new Picker { Title = "Zone", ItemDisplayBinding = new Binding("Name") };
+			zonePicker.SetBinding(Picker.ItemsSourceProperty, "ZoneDataCollection");
+			zonePicker.SetBinding(Picker.SelectedItemProperty, "SelectedZoneItemData", BindingMode.TwoWay);
 			zonePicker.SetBinding(VisualElement.IsVisibleProperty, "IsZoneDataCollectionHaveItems");
 			mainLayout.Children.Add(zonePicker);
 
@@ -75,10 +97,15 @@ namespace CyreTo.Views
 			buttonsLayout.Children.Add(updateButton);
 			mainLayout.Children.Add(buttonsLayout);
 
+			var pageLayout = new StackLayout();
+			pageLayout.Children.Add(new CustomNavigationBarDetailPage());
+			pageLayout.Children.Add(new ScrollView { Content = mainLayout });
+
 			rootLayout = new AbsoluteLayout();
-			AbsoluteLayout.SetLayoutBounds(mainLayout, new Rectangle(0, 0, 1, 1));
-			AbsoluteLayout.SetLayoutFlags(mainLayout, AbsoluteLayoutFlags.All);
-			rootLayout.Children.Add(mainLayout);
+			AbsoluteLayout.SetLayoutBounds(pageLayout, new Rectangle(0, 0, 1, 1));
+			AbsoluteLayout.SetLayoutFlags(pageLayout, AbsoluteLayoutFlags.All);
+			rootLayout.Children.Add(pageLayout);
+			rootLayout.Children.Add(new ProgressPopup());
 
 			Content = rootLayout;
 		}

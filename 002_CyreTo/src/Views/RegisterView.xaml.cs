@@ -10,6 +10,9 @@ namespace CyreTo.Views
 {
 	public partial class RegisterView : ContentPage
 	{
+		private AbsoluteLayout rootLayout;
+		private StackLayout mainLayout;
+
 		/// <summary>
 		/// Builds the page in code; form rows 0-15 are Auto-sized and row 16, the Star row, holds
 		/// the buttons so they sit at the bottom of short forms.
