@@ -1,6 +1,7 @@
 using System.Windows.Input;
 using CyreTo.AppResources;
 using CyreTo.Contracts.Services.General;
+using CyreTo.MagentoModels;
 using CyreTo.ViewModels.Base;
 using Xamarin.Forms;
 
@@ -43,10 +44,17 @@ namespace CyreTo.ViewModels
             }
 
             DisplayProgressPopup = true;
-            bool created = await _authenticationService.CreateUser(FirstName.Trim(), LastName.Trim(), Email.Trim(), Password, IsNewsletterChecked);
+            var customer = new Customer
+            {
+                firstname = FirstName.Trim(),
+                lastname = LastName.Trim(),
+                email = Email.Trim(),
+                extension_attributes = new CustomerExtensionAttributes { is_subscribed = IsNewsletterChecked }
+            };
+            Customer created = await _authenticationService.CreateCustomer(customer, Password);
             DisplayProgressPopup = false;
 
-            if (!created)
+            if (created == null)
             {
                 await _dialogService.ShowDialog(Resources.FaildTryAgain, "Error", Resources.OK);
                 return;
