@@ -297,6 +297,8 @@ namespace CyreTo.MagentoModels
     public class GetUserCartItemsResult : CartItem
     {
         public int item_id { get; set; }
+        public string name { get; set; }
+        public double price { get; set; }
     }
 
     public class AddCartItemResult : GetUserCartItemsResult
@@ -326,8 +328,17 @@ namespace CyreTo.MagentoModels
         public string status { get; set; }
         public string updated_at { get; set; }
         public double base_grand_total { get; set; }
+        public double base_subtotal { get; set; }
+        public double base_shipping_amount { get; set; }
         public string base_currency_code { get; set; }
         public List<Item3> items { get; set; }
+        public Payment payment { get; set; }
+        public ExtensionAttributes2 extension_attributes { get; set; }
+    }
+
+    public class Payment
+    {
+        public string method { get; set; }
     }
 
     /// <summary>
@@ -336,10 +347,19 @@ namespace CyreTo.MagentoModels
     public class Item3
     {
         public int order_id { get; set; }
+        public string name { get; set; }
+        public double qty_ordered { get; set; }
+        public double row_total { get; set; }
     }
 
     public class Address2
     {
+        public string firstname { get; set; }
+        public string lastname { get; set; }
+        public string email { get; set; }
+        public List<string> street { get; set; }
+        public string city { get; set; }
+        public string telephone { get; set; }
     }
 
     public class Total
@@ -367,10 +387,20 @@ namespace CyreTo.MagentoModels
 
     public class ShippingMethodResult
     {
+        public string carrier_code { get; set; }
+        public string method_code { get; set; }
+        public string carrier_title { get; set; }
+        public string method_title { get; set; }
+        public double amount { get; set; }
     }
 
+    /// <summary>
+    /// The answer to the shipping information: the payment methods and totals of the cart.
+    /// </summary>
     public class ShippingInformationRootObject
     {
+        public List<PaymentMethod> payment_methods { get; set; }
+        public CartTotalRootObject totals { get; set; }
     }
 
     public class BillingInformationRootObject

@@ -5,6 +5,28 @@ namespace CyreTo.Models
     /// </summary>
     public class PayTabPageData
     {
+        public string merchant_email { get; set; }
+        public string secret_key { get; set; }
+        public string site_url { get; set; }
+        public string return_url { get; set; }
+        public string title { get; set; }
+        public string cc_first_name { get; set; }
+        public string cc_last_name { get; set; }
+        public string phone_number { get; set; }
+        public string email { get; set; }
+        public string products_per_title { get; set; }
+        public double unit_price { get; set; }
+        public int quantity { get; set; }
+        public double other_charges { get; set; }
+        public double discount { get; set; }
+        public double amount { get; set; }
+        public string currency { get; set; }
+        public string reference_no { get; set; }
+        public string billing_address { get; set; }
+        public string city { get; set; }
+        public string postal_code { get; set; }
+        public string country { get; set; }
+        public string msg_lang { get; set; }
     }
 
     /// <summary>
