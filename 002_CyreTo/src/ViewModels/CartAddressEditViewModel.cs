@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -412,7 +413,7 @@ namespace CyreTo.ViewModels
             // profile address to edit. A non-numeric string makes Convert.ToInt32 throw.
             if (data is string)
             {
-                addressId = Convert.ToInt32(data);
+                addressId = Convert.ToInt32(data, CultureInfo.InvariantCulture);
 
                 UpdateButtonTitle = AppResources.Resources.Update;
 

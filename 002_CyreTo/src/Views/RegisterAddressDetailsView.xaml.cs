@@ -45,12 +45,12 @@ namespace CyreTo.Views
 			mainLayout.Children.Add(telephoneLayout);
 
 			// Only a guest enters an e-mail; a signed-in user's comes from the profile.
-			var guestOnly = new Binding("IsUserLoggedIn", converter: (IValueConverter)Application.Current.Resources["InverseBooleanConverter"]);
+			var inverse = (IValueConverter)Application.Current.Resources["InverseBooleanConverter"];
 			var emailLabel = new Label { Text = "Email" };
-			emailLabel.SetBinding(VisualElement.IsVisibleProperty, guestOnly);
+			emailLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsUserLoggedIn", converter: inverse));
 			mainLayout.Children.Add(emailLabel);
 			var emailEntry = new Entry { Placeholder = "Email", Keyboard = Keyboard.Email };
-			emailEntry.SetBinding(VisualElement.IsVisibleProperty, guestOnly);
+			emailEntry.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsUserLoggedIn", converter: inverse));
 			emailEntry.SetBinding(Entry.TextProperty, "addressDetails.Email");
 			mainLayout.Children.Add(emailEntry);
 
