@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Akavache;
 using CyreTo.AppResources;
 using CyreTo.Constants;
 using CyreTo.Contracts.Services.Data;
@@ -10,7 +11,6 @@ using CyreTo.Contracts.Services.General;
 using CyreTo.MagentoModels;
 using CyreTo.Models;
 using CyreTo.ViewModels;
-using CyreTo.ViewModels.Base;
 using Xamarin.Forms;
 
 namespace CyreTo.Services.Data
@@ -19,15 +19,14 @@ namespace CyreTo.Services.Data
     /// The cart tab: the online cart of the guest or the signed-in user, its quantities, deletion
     /// in edit mode, the totals and the way to checkout. Title is the badge on the tab.
     /// </summary>
-    public class TabCartSection : ViewModelBase, ITabCartSection
+    public class TabCartSection : TabSection, ITabCartSection
     {
         private readonly ICatalogDataService _catalogDataService;
         private readonly IAuthenticationService _authenticationService;
-        private string name;
-        private string normalIcon;
-        private string selectedIcon;
-        private string icon;
-        private bool isSelected;
+        private readonly INavigationService _navigationService;
+        private readonly IDialogService _dialogService;
+        private ObservableCollection<Item> _listViewItems;
+        private string _emptyItemsTitle;
         private string _title;
         private bool _isControlsVisible;
         private bool _editCartVisible;
@@ -36,14 +35,15 @@ namespace CyreTo.Services.Data
         private string _couponDiscount;
 
         public TabCartSection(IConnectionService connectionService, INavigationService navigationService,
-            IDialogService dialogService, ICatalogDataService catalogDataService, IAuthenticationService authenticationService)
-            : base(connectionService, navigationService, dialogService)
+            IDialogService dialogService, ICatalogDataService catalogDataService, IAuthenticationService authenticationService,
+            IBlobCache cache = null)
+            : base(connectionService, cache)
         {
             _catalogDataService = catalogDataService;
             _authenticationService = authenticationService;
+            _navigationService = navigationService;
+            _dialogService = dialogService;
         }
-
-        public HomeViewModel homeViewModel { get; set; }
 
         public ICommand EditListCommand => new Command(OnEditListCommand);
         private void OnEditListCommand()
@@ -154,78 +154,37 @@ namespace CyreTo.Services.Data
         }
 
         /// <summary>
-        /// Shows selectedIcon while IsSelected is true, otherwise normalIcon, as HomeViewModel does.
-        /// </summary>
-        private void OnIsSelectedChanged()
-        {
-            Icon = isSelected ? selectedIcon : normalIcon;
-        }
-
-        public string Name
-        {
-            get => name;
-            set
-            {
-                name = value;
-                OnPropertyChanged(nameof(Name));
-            }
-        }
-
-        public string NormalIcon
-        {
-            get => normalIcon;
-            set
-            {
-                normalIcon = value;
-                OnIsSelectedChanged();
-            }
-        }
-
-        public string SelectedIcon
-        {
-            get => selectedIcon;
-            set
-            {
-                selectedIcon = value;
-                OnIsSelectedChanged();
-            }
-        }
-
-        public string Icon
-        {
-            get => icon;
-            set
-            {
-                icon = value;
-                OnPropertyChanged(nameof(Icon));
-            }
-        }
-
-        /// <summary>
         /// Selecting the tab on Home loads the cart. The tab bar of a detail page holds other
         /// section instances: selecting the cart there goes back to Home's cart tab.
         /// </summary>
-        public bool IsSelected
+        protected override async void OnIsSelectedChanged()
         {
-            get => isSelected;
-            set
+            base.OnIsSelectedChanged();
+
+            if (!IsSelected)
+                return;
+
+            if (Global.homeViewModel?.tabCartSection == this)
             {
-                if (isSelected != value)
-                {
-                    isSelected = value;
-                    OnPropertyChanged(nameof(IsSelected));
-                    OnIsSelectedChanged();
-                    if (isSelected && Global.homeViewModel?.tabCartSection == this)
-                    {
-                        LoadData();
-                    }
-                    else if (isSelected)
-                    {
-                        Helper.SelectHomeTabByIndex(MainTab.Cart);
-                        _navigationService.PopToRootAsync();
-                    }
-                }
+                await LoadData();
             }
+            else
+            {
+                Helper.SelectHomeTabByIndex(MainTab.Cart);
+                await _navigationService.PopToRootAsync();
+            }
+        }
+
+        public ObservableCollection<Item> ListViewItems
+        {
+            get => _listViewItems;
+            set => SetProperty(ref _listViewItems, value);
+        }
+
+        public string EmptyItemsTitle
+        {
+            get => _emptyItemsTitle;
+            set => SetProperty(ref _emptyItemsTitle, value);
         }
 
         public string Title
