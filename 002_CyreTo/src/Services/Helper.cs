@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
@@ -216,7 +217,7 @@ namespace CyreTo.Services
                 }
                 // An item with no matching brand category gets a null Brand. An item tagged with
                 // two brand categories makes SingleOrDefault throw.
-                item.Brand = Brands?.SingleOrDefault(x => catArr?.Any(c => c == x.Id.ToString()) == true)?.Brand;
+                item.Brand = Brands?.SingleOrDefault(x => catArr?.Any(c => c == x.Id.ToString()) == true)?.Name;
 
                 lstItemMenuContent.Add(item);
             }
@@ -595,8 +596,8 @@ namespace CyreTo.Services
             }
         }
         /// <summary>
-        /// On iOS the stored AppVersion must be a bare number such as "1.5", which gives 1.5. The
-        /// parse uses the current culture, so the decimal separator depends on the device language.
+        /// On iOS the stored AppVersion must be a bare number such as "1.5", which gives 1.5 in any
+        /// device language.
         /// </summary>
         public static double AppVersionValue
         {
@@ -604,13 +605,13 @@ namespace CyreTo.Services
             {
                 if (Device.RuntimePlatform == Device.iOS)
                 {
-                    return Convert.ToDouble(AppVersion);
+                    return Convert.ToDouble(AppVersion, CultureInfo.InvariantCulture);
                 }
                 else if (Device.RuntimePlatform == Device.Android)
                 {
                     var appVersion = DependencyService.Get<IAppVersion>().GetVersion();
                     var appBuild = DependencyService.Get<IAppVersion>().GetBuild();
-                    return Convert.ToDouble(appVersion);
+                    return Convert.ToDouble(appVersion, CultureInfo.InvariantCulture);
                 }
 
                 return 0;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -385,7 +386,7 @@ namespace CyreTo.ViewModels
                         if (iosVersion.IndexOf(":", StringComparison.Ordinal) != -1)
                         {
                             iosVersion = iosVersion.Split(':')?[1];
-                            if (!string.IsNullOrEmpty(iosVersion) && Convert.ToDouble(iosVersion) > Helper.AppVersionValue && Helper.AppVersionValue > 0)
+                            if (!string.IsNullOrEmpty(iosVersion) && Convert.ToDouble(iosVersion, CultureInfo.InvariantCulture) > Helper.AppVersionValue && Helper.AppVersionValue > 0)
                             {
                                 // Set before the dialog is awaited, so a second call made while
                                 // the dialog is open does not show another prompt.
@@ -412,7 +413,7 @@ namespace CyreTo.ViewModels
                         if (androidVersion.IndexOf(":", StringComparison.Ordinal) != -1)
                         {
                             androidVersion = androidVersion.Split(':')?[1];
-                            if (!string.IsNullOrEmpty(androidVersion) && Convert.ToDouble(androidVersion) > Helper.AppVersionValue && Helper.AppVersionValue > 0)
+                            if (!string.IsNullOrEmpty(androidVersion) && Convert.ToDouble(androidVersion, CultureInfo.InvariantCulture) > Helper.AppVersionValue && Helper.AppVersionValue > 0)
                             {
                                 // Same order as the iOS branch: mark the prompt as asked first,
                                 // then show the dialog.

@@ -2,6 +2,7 @@ namespace CyreTo.Views
 {
 	using System.Runtime.CompilerServices;
 	using Akavache;
+	using CyreTo.Controls;
 	using CyreTo.Services;
 	using CyreTo.Utility;
 	using CyreTo.ViewModels;
@@ -55,7 +56,7 @@ namespace CyreTo.Views
 			mainLayout.Children.Add(emailEntry);
 
 			// Picking a country loads its zones and calling code.
-			var countryPicker = new Picker { Title = "Country", ItemDisplayBinding = new Binding("Name") };
+			var countryPicker = new CustomPicker { Title = "Country", ItemDisplayBinding = new Binding("Name"), TextAlignment = Helper.RightOrLeft };
 			countryPicker.SetBinding(Picker.ItemsSourceProperty, "CountryDataCollection");
 			countryPicker.SetBinding(Picker.SelectedItemProperty, "SelectedCountryItemData", BindingMode.TwoWay);
 			countryPicker.SelectedIndexChanged += (sender, e) => ((CartAddressEditViewModel)BindingContext).CountrySelectedCommand.Execute(null);
@@ -64,7 +65,7 @@ namespace CyreTo.Views
 			var zoneLabel = new Label { Text = "Zone" };
 			zoneLabel.SetBinding(VisualElement.IsVisibleProperty, "IsZoneDataCollectionHaveItems");
 			mainLayout.Children.Add(zoneLabel);
-			var zonePicker = new Picker { Title = "Zone", ItemDisplayBinding = new Binding("Name") };
+			var zonePicker = new CustomPicker { Title = "Zone", ItemDisplayBinding = new Binding("Name"), TextAlignment = Helper.RightOrLeft };
 			zonePicker.SetBinding(Picker.ItemsSourceProperty, "ZoneDataCollection");
 			zonePicker.SetBinding(Picker.SelectedItemProperty, "SelectedZoneItemData", BindingMode.TwoWay);
 			zonePicker.SetBinding(VisualElement.IsVisibleProperty, "IsZoneDataCollectionHaveItems");

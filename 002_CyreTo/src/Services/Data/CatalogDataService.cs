@@ -166,6 +166,7 @@ namespace CyreTo.Services.Data
             {
                 Convert.ToInt32(CategoryList.HomeSliderBanner),
                 Convert.ToInt32(CategoryList.AppVersion),
+                Convert.ToInt32(CategoryList.Brands),
                 Convert.ToInt32(CategoryList.MainCategory)
             };
             var result = await GetParentChildCategoryList_Async(arCatIds);

@@ -43,6 +43,7 @@ namespace CyreTo.Services.Data
             _authenticationService = authenticationService;
             _navigationService = navigationService;
             _dialogService = dialogService;
+            UpdateCartTitle();
         }
 
         public ICommand EditListCommand => new Command(OnEditListCommand);
