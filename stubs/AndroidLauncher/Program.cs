@@ -26,10 +26,6 @@ while (!screen.IsClosed && (line = Console.ReadLine()) != null)
         display.WriteLine(e.Message);
         continue;
     }
-    if (screen.IsClosed)
-    {
-        break;
-    }
     display.WriteLine();
     display.WriteLine(screen.Render());
 }

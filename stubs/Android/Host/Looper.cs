@@ -115,20 +115,18 @@ namespace Android.Host
         }
 
         /// <summary>
-        /// Completes once no work is queued or running here or queued in the thread pool, no HTTP
-        /// request is in flight and all has been quiet for <paramref name="quiet"/>; gives up after
-        /// <paramref name="max"/>. Polls on a thread of its own, so as not to count itself. Work the
-        /// thread pool finishes is not counted: a test host polls its parent process there all the
-        /// time, so the pool is never quiet under a test runner.
+        /// Completes once no work is queued or running here or in the thread pool, no HTTP request
+        /// is in flight and all has been quiet for <paramref name="quiet"/>; gives up after
+        /// <paramref name="max"/>. Polls on a thread of its own, so as not to count itself.
         /// </summary>
         public Task WaitIdle(TimeSpan quiet, TimeSpan max) => Task.Factory.StartNew(() =>
         {
             var watch = Stopwatch.StartNew();
             long quietSince = 0;
-            long seen = -1;
+            (long, long) seen = (-1, -1);
             while (watch.Elapsed < max)
             {
-                long now = Interlocked.Read(ref _done);
+                (long, long) now = (Interlocked.Read(ref _done), ThreadPool.CompletedWorkItemCount);
                 if (now != seen || Volatile.Read(ref _pending) > 0 || Volatile.Read(ref s_httpInFlight) > 0 || ThreadPool.PendingWorkItemCount > 0)
                 {
                     quietSince = watch.ElapsedMilliseconds;

@@ -64,11 +64,6 @@ namespace Android.Host
             {
                 await Current.Close();
             }
-            // The dialogs of the ended app went with it.
-            foreach (DeviceDialog dialog in UserDialogs.Open)
-            {
-                dialog.Dismiss();
-            }
             var metrics = new Util.DisplayMetrics { Density = 3, WidthPixels = 1080, HeightPixels = 1920 };
             var screen = Current = new Screen(metrics);
             var application = new Android.App.Application(apk, metrics);
