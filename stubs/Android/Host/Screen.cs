@@ -181,6 +181,11 @@ namespace Android.Host
                 });
             }
             Looper.Quit();
+            // The dialogs of an app that has ended go with it.
+            foreach (DeviceDialog dialog in UserDialogs.Open)
+            {
+                dialog.Dismiss();
+            }
         }
 
         internal void Notify(string line)
