@@ -80,7 +80,7 @@ namespace Android.Host
         }
 
         /// <summary>The screen as text; each control that can be used is numbered [N].</summary>
-        public string Render() => OnUiNow(RenderNow);
+        public string Render() => IsClosed ? RenderNow() : OnUiNow(RenderNow);
 
         /// <summary>
         /// Carries out one command on the control numbered in the last screen rendered, and
