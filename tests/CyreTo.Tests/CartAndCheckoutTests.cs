@@ -183,7 +183,14 @@ namespace CyreTo.Tests
             Order order = Store.OrdersOf(email).Single();
             Assert.Equal("processing", order.Status);
             Assert.Equal("processing", order.History.Last().Status);
-            Assert.Equal(order.Id.ToString(), Store.Payments.Last().OrderId);
+            Payment payment = Store.Payments.Last();
+            Assert.Equal(order.Id.ToString(), payment.OrderId);
+            string address = await Screen.OnUi(() =>
+            {
+                var browser = Xamarin.Forms.Application.Current.MainPage.Navigation.NavigationStack.OfType<WebFormPaymentView>().Single().FindByName("wbBrowser") as Xamarin.Forms.WebView;
+                return ((Xamarin.Forms.Platform.Android.WebViewRenderer)Xamarin.Forms.Platform.Android.Platform.GetRenderer(browser)).Control.Url;
+            });
+            Assert.Equal("https://shop.example/paytabsexpress/ipn/callback/?payment_reference=" + payment.PId, address);
         }
 
         [Fact]
