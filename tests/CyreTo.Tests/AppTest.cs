@@ -55,6 +55,9 @@ namespace CyreTo.Tests
         public virtual async Task InitializeAsync()
         {
             _ = Shop.Server;
+            // The test host polls its parent process every 100 ms on the thread pool, which the
+            // screen's default 200 ms of quiet never outlasts: each command would wait 10 s.
+            Screen.Quiet = TimeSpan.FromMilliseconds(80);
             DataFolder = Path.Combine(Path.GetTempPath(), "cyreto-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataFolder);
             Environment.SetEnvironmentVariable("CYRETO_DATA_DIR", DataFolder);

@@ -10,7 +10,7 @@ using Xunit;
 namespace CyreTo.Tests
 {
     /// <summary>Cart and checkout (issue 10, jobs 15 to 20), in the app's default Arabic.</summary>
-    public class CartAndCheckoutTests : AppTest, IDisposable
+    public class CartAndCheckoutTests : AppTest
     {
         private const string Added = "» Toast: تمت إضافة المنتج إلى السلة.";
         private const string OutOfStock = "غير متوفر في المخزون";
@@ -18,16 +18,6 @@ namespace CyreTo.Tests
         private const string OrderSucceeded = "تم إرسال طلبك بنجاح.";
         private const string OrderFailed = "تعذر إتمام طلبك.";
         private const string PayMyBill = "[ ادفع فاتورتي ]";
-        private readonly TimeSpan _quiet = Android.Host.Screen.Quiet;
-
-        public CartAndCheckoutTests()
-        {
-            // The test host polls its parent process every 100 ms on the thread pool, which a
-            // 200 ms quiet never outlasts: each command would wait its full 10 s.
-            Android.Host.Screen.Quiet = TimeSpan.FromMilliseconds(80);
-        }
-
-        public void Dispose() => Android.Host.Screen.Quiet = _quiet;
 
         [Fact]
         public async Task AddToCartAsGuestShowsTheToastAndTheBadgeCountsTheItems()
