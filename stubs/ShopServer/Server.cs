@@ -1,5 +1,5 @@
-// Stand-in for the shop's web host: serves the Magento 2 REST API, the PayTabs gateway, the KNET
-// page and the country calling-code service on 127.0.0.1. It reads each raw request target itself
+// Stand-in for the shop's web host: serves the Magento 2 REST API, the PayTabs gateway and the
+// country calling-code service on 127.0.0.1. It reads each raw request target itself
 // (queries may arrive inside the path as %3F, see endpoints.md §0) and hands it to the routes of
 // CustomerApi, CatalogApi, CartApi, OrderApi and Gateways.
 using System.Net;
