@@ -128,7 +128,7 @@ namespace CyreTo.ViewModels
                             string loginUserToken = UserToken.Replace("\"", "");
                             int iDeletedCount = 0;
 
-                            oGuestOnlineCartItems?.ForEach(async x =>
+                            foreach (GetUserCartItemsResult x in oGuestOnlineCartItems ?? new List<GetUserCartItemsResult>())
                             {
                                 Item oNewItem = new Models.Item();
                                 oNewItem.Sku = x.sku;
@@ -151,7 +151,7 @@ namespace CyreTo.ViewModels
                                 {
                                     iDeletedCount++;
                                 }
-                            });
+                            }
 
                             bool allItemsDeleted = oGuestOnlineCartItems?.Count == iDeletedCount;
                         }
