@@ -1,4 +1,5 @@
 using CyreTo.AppResources;
+using CyreTo.Constants;
 using CyreTo.Contracts.Services.Data;
 using CyreTo.Contracts.Services.General;
 using CyreTo.Services;
@@ -137,11 +138,11 @@ namespace CyreTo.ViewModels
                
         
 
-                Url = "https://shop.example/contact/?ismobile=1";
+                Url = ApiConstants.BaseApiUrl + "contact/?ismobile=1";
                 if (Helper.IsRtl)
                 {
 
-                    Url = "https://shop.example/contact/?ismobile=1&___store=ar";
+                    Url = ApiConstants.BaseApiUrl + "contact/?ismobile=1&___store=ar";
                 }
 
                 IsBusy = false;
