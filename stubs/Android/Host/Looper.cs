@@ -4,6 +4,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -149,6 +150,10 @@ namespace Android.Host
             {
                 try
                 {
+                    // A thread's culture on Android is the thread's own, set last by the app (through
+                    // the default it also sets), not restored with each await's execution context.
+                    CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture ?? CultureInfo.CurrentCulture;
+                    CultureInfo.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture ?? CultureInfo.CurrentUICulture;
                     work();
                     AfterWork?.Invoke();
                 }
