@@ -91,7 +91,7 @@ namespace CyreTo.Tests
             {
                 await Tap("[ " + R.menuSIGNIN);
                 // The account's count is read once every item has been moved.
-                Assert.Empty(requests.Started.Where(r => r.Request.EndsWith("/totals") && r.InFlight.Any(f => f.Contains("/carts/mine"))));
+                Assert.DoesNotContain(requests.Started, r => r.Request.EndsWith("/totals") && r.InFlight.Any(f => f.Contains("/carts/mine")));
             }
 
             await Shows("circle_xxl) 9 ");
@@ -402,7 +402,7 @@ namespace CyreTo.Tests
             Assert.Matches(@"\(image tab_menu_home_selected\) Home .*Profile", Text);
             await Tap("contact-lenses.jpg");
             await Tap("daily.jpg");
-            await Shows("1-Day Acuvue Moist 30 Pack\n  95.00 SAR");
+            await Shows("1-Day Acuvue Moist 30 Pack\n  Acuvue\n  95.00 SAR");
 
             await Launch();
             await Shows("Contact Lenses");
