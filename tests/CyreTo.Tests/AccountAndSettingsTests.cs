@@ -13,18 +13,9 @@ using R = CyreTo.AppResources.Resources;
 namespace CyreTo.Tests
 {
     /// <summary>Jobs 21 to 36: the account, the settings and the shop's content pages.</summary>
-    public class AccountAndSettingsTests : AppTest, IDisposable
+    public class AccountAndSettingsTests : AppTest
     {
         private const string Pass = "Secret@123";
-        private readonly TimeSpan _quiet = Android.Host.Screen.Quiet;
-
-        public AccountAndSettingsTests()
-        {
-            // The test host's own thread-pool work never leaves 200 ms quiet (see CartAndCheckoutTests).
-            Android.Host.Screen.Quiet = TimeSpan.FromMilliseconds(80);
-        }
-
-        public void Dispose() => Android.Host.Screen.Quiet = _quiet;
 
         /// <summary>A customer of the shop with no orders, addresses or cart; returns the e-mail.</summary>
         private static string NewCustomer()
