@@ -117,33 +117,14 @@ namespace CyreTo.Services
                 item.Name = items[j].Name;
                 item.Sku = items[j].Sku;
                 item.Price = items[j].Price;
-                // "#.00" always keeps two decimals but drops a zero integer part: 12.3 gives
-                // "12.30", 0.5 gives ".50". In dollars the price is multiplied by CurrentRate
-                // first: 100 * 0.27 gives "27.00".
-                if (CurrentCurrency == "Dollar")
-                {
-                    item.PriceFormatted = " " + string.Format("{0:#.00}", item.Price * Helper.CurrentRate) + " " +
-                                          Resources.CurrencyDollar;
-                }
-                else
-                {
-                    item.PriceFormatted = " " + string.Format("{0:#.00}", item.Price) + " " + Resources.Currency;
-                }
+                item.PriceFormatted = FormatPrice(item.Price);
 
                 // A lowest_price attribute overrides the formatted Price set above.
                 // SingleOrDefault throws if the attribute code appears twice.
                 string lowestPrice = items[j].Custom_attributes.Where(x => x.attribute_code == "lowest_price")?.Select(x => x.value)?.SingleOrDefault()?.ToString();
                 if (!string.IsNullOrEmpty(lowestPrice))
                 {
-                    if (CurrentCurrency == "Dollar")
-                    {
-                        item.PriceFormatted = " " + string.Format("{0:#.00}", Convert.ToDouble(lowestPrice) * Helper.CurrentRate) + " " +
-                                              Resources.CurrencyDollar;
-                    }
-                    else
-                    {
-                        item.PriceFormatted = " " + string.Format("{0:#.00}", Convert.ToDouble(lowestPrice)) + " " + Resources.Currency;
-                    }
+                    item.PriceFormatted = FormatPrice(Convert.ToDouble(lowestPrice));
                 }
 
                 item.Type_id = items[j].Type_id;
@@ -286,7 +267,9 @@ namespace CyreTo.Services
         }
 
         /// <summary>
-        /// Formats an amount the way SetItemMenuContent formats prices, in the current currency.
+        /// An amount in the current currency: "#.00" always keeps two decimals but drops a zero
+        /// integer part (12.3 gives "12.30", 0.5 gives ".50"); in dollars it is multiplied by
+        /// CurrentRate first (100 * 0.27 gives "27.00").
         /// </summary>
         public static string FormatPrice(double price)
         {

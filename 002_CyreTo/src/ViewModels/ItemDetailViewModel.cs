@@ -199,7 +199,7 @@ namespace CyreTo.ViewModels
                 if (value != null && SelectedItem != null)
                 {
                     Helper.SetItemDetailsForVirtualItem(SelectedItem, value);
-                    SetPriceFormatted(SelectedItem);
+                    SelectedItem.PriceFormatted = Helper.FormatPrice(SelectedItem.Price);
                     OnPropertyChanged(nameof(SelectedItem));
                 }
                 OnPropertyChanged(nameof(SelectedConfigurableChild));
@@ -226,7 +226,7 @@ namespace CyreTo.ViewModels
                 }
 
                 Item item = Helper.SetItemDetails(itemDetails);
-                SetPriceFormatted(item);
+                item.PriceFormatted = Helper.FormatPrice(item.Price);
                 IsBundleItem = item.Type_id == "bundle";
                 SelectedItem = item;
 
@@ -315,16 +315,6 @@ namespace CyreTo.ViewModels
             return bUser
                 ? await _catalogDataService.GetUserCartTotal(Global.UserProfile.UserToken, Global.AdminToken)
                 : await _catalogDataService.GetGuestCartTotal(quoteId);
-        }
-
-        /// <summary>
-        /// The price as the product lists show it (Helper.SetItemMenuContent).
-        /// </summary>
-        private static void SetPriceFormatted(Item item)
-        {
-            item.PriceFormatted = Helper.CurrentCurrency == "Dollar"
-                ? " " + string.Format("{0:#.00}", item.Price * Helper.CurrentRate) + " " + Resources.CurrencyDollar
-                : " " + string.Format("{0:#.00}", item.Price) + " " + Resources.Currency;
         }
         #endregion
     }
