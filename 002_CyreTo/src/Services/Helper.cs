@@ -5,8 +5,10 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using CyreTo.AppResources;
 using CyreTo.Constants;
+using CyreTo.Contracts.Services.Data;
 using CyreTo.Contracts.Services.General;
 using CyreTo.Models;
 using CyreTo.Services.General;
@@ -264,6 +266,17 @@ namespace CyreTo.Services
         public static void ClearObservableCollection<T>(ObservableCollection<T> list)
         {
             list?.Clear();
+        }
+
+        /// <summary>
+        /// Marks a product listed as a favourite, or unmarks it, and changes its icon once the
+        /// wish list has taken the change.
+        /// </summary>
+        public static async Task ToggleFavourite(ICatalogDataService catalogDataService, Item item)
+        {
+            bool bAdd = item.FavouriteIcon != "added_to_favourite";
+            if (await catalogDataService.SaveFavouriteItem(item, bAdd ? OperationType.Add : OperationType.Remove))
+                item.FavouriteIcon = bAdd ? "added_to_favourite" : "add_to_favourite";
         }
 
         /// <summary>

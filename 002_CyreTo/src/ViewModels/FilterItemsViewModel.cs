@@ -103,13 +103,7 @@ namespace CyreTo.ViewModels
             }
         }
 
-        public ICommand AddToFavouriteCommand => new Command<Item>(OnAddToFavouriteCommand);
-        private async void OnAddToFavouriteCommand(Item item)
-        {
-            bool bAdd = item.FavouriteIcon != "added_to_favourite";
-            if (await _catalogDataService.SaveFavouriteItem(item, bAdd ? OperationType.Add : OperationType.Remove))
-                item.FavouriteIcon = bAdd ? "added_to_favourite" : "add_to_favourite";
-        }
+        public ICommand AddToFavouriteCommand => new Command<Item>(async item => await Helper.ToggleFavourite(_catalogDataService, item));
 
 
 
