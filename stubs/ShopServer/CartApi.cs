@@ -53,7 +53,7 @@ public static class CartApi
                    ?? (id.All(char.IsDigit) ? null : r.Store.GuestCart(id));
         if (cart == null || active && !cart.Active)
         {
-            throw ApiError.NotFound("No such entity with %fieldName = %fieldValue", "cartId", id);
+            throw ApiError.NoSuchEntity("cartId", id);
         }
         return cart;
     }
@@ -73,7 +73,7 @@ public static class CartApi
             ["items_count"] = cart.Items.Count,
             ["items_qty"] = cart.Items.Sum(l => l.Qty),
             ["customer"] = cart.CustomerId == null
-                ? new JsonObject { ["email"] = cart.Email, ["firstname"] = null, ["lastname"] = null }
+                ? new JsonObject { ["email"] = null, ["firstname"] = null, ["lastname"] = null }
                 : CustomerApi.Customer(r.Store, r.Store.Customers.First(c => c.Id == cart.CustomerId)),
             ["customer_is_guest"] = cart.CustomerId == null,
             ["currency"] = new JsonObject { ["base_currency_code"] = r.Store.Currency, ["quote_currency_code"] = r.Store.Currency },
@@ -126,8 +126,7 @@ public static class CartApi
     /// <summary>Adds a product (same sku and bundle choices: the quantities add up), checking stock.</summary>
     public static CartLine Add(Store store, Cart cart, string sku, int qty, List<BundleChoice> bundle)
     {
-        var p = store.ProductBySku(sku)
-                ?? throw ApiError.NotFound("The product that was requested doesn't exist. Verify the product and try again.");
+        var p = CatalogApi.FindProduct(store, sku);
         if (qty <= 0)
         {
             throw ApiError.Bad("The product quantity should be greater than 0");
@@ -168,16 +167,13 @@ public static class CartApi
 
     private static void CheckStock(Store store, Product p, int qty, List<BundleChoice> bundle)
     {
-        var skus = new List<string> { p.Sku };
-        skus.AddRange((bundle ?? new()).SelectMany(b => b.Selections)
-            .Select(s => p.Options.SelectMany(o => o.Links).First(l => l.Id == s).Sku));
-        foreach (var product in skus.Select(store.ProductBySku).Where(x => x != null))
+        foreach (var (product, taken) in store.StockTaken(p, qty, bundle))
         {
             if (product.Qty <= 0)
             {
                 throw ApiError.Bad("Product that you are trying to add is not available.");
             }
-            if (product.Qty < qty)
+            if (product.Qty < taken)
             {
                 throw ApiError.Bad("The requested qty is not available");
             }
@@ -229,7 +225,7 @@ public static class CartApi
         {
             throw ApiError.NotFound("The \"%1\" Cart doesn't contain products.", QuoteId(cart));
         }
-        var coupon = r.Store.Coupons.FirstOrDefault(c => string.Equals(c.Code, r["code"], StringComparison.OrdinalIgnoreCase))
+        var coupon = r.Store.CouponByCode(r["code"])
                      ?? throw ApiError.NotFound("The coupon code isn't valid. Verify the code and try again.");
         cart.Coupon = coupon.Code;
         return Res.Raw("true");
@@ -238,16 +234,15 @@ public static class CartApi
     public static JsonObject Totals(Req r, Cart cart)
     {
         var store = r.Store;
-        double sub = store.Subtotal(cart), discount = store.Discount(cart), ship = store.ShippingAmount(cart);
-        double grand = Math.Round(sub + discount + ship, 2);
-        var rate = store.Rate(cart.Carrier, cart.Method);
+        var (sub, discount, ship, grand) = store.Totals(cart);
+        var rate = store.RateOf(cart);
         var segments = new JsonArray
         {
             new JsonObject { ["code"] = "subtotal", ["title"] = "Subtotal", ["value"] = sub },
             new JsonObject
             {
                 ["code"] = "shipping",
-                ["title"] = rate == null ? "Shipping & Handling" : "Shipping & Handling (" + rate.CarrierTitle + " - " + rate.MethodTitle + ")",
+                ["title"] = rate == null ? "Shipping & Handling" : "Shipping & Handling (" + rate.Title + ")",
                 ["value"] = ship
             }
         };
@@ -356,16 +351,13 @@ public static class CartApi
         return Res.Json(address.Id);
     }
 
-    private static bool IsVirtual(Store store, Cart cart) =>
-        cart.Items.Count > 0 && cart.Items.All(l => store.ProductBySku(l.Sku).Type == "virtual");
-
     private static Res ShippingMethods(Req r, Cart cart)
     {
         if (string.IsNullOrEmpty(cart.Shipping?.CountryId))
         {
             throw ApiError.Bad("The shipping address is missing. Set the address and try again.");
         }
-        if (cart.Items.Count == 0 || IsVirtual(r.Store, cart))
+        if (cart.Items.Count == 0 || r.Store.IsVirtual(cart))
         {
             return Res.Json(new JsonArray());
         }
@@ -432,11 +424,12 @@ public static class CartApi
             throw ApiError.Bad("A server error stopped your order from being placed. Please try to place your order again.");
         }
         Check(store, cart.Billing, "Please check the billing address information. ");
-        bool isVirtual = IsVirtual(store, cart);
+        bool isVirtual = store.IsVirtual(cart);
+        var rate = store.RateOf(cart);
         if (!isVirtual)
         {
             Check(store, cart.Shipping, "Please check the shipping address information. ");
-            if (store.Rate(cart.Carrier, cart.Method) == null)
+            if (rate == null)
             {
                 throw ApiError.Bad("The shipping method is missing. Select the shipping method and try again.");
             }
@@ -445,7 +438,7 @@ public static class CartApi
         string email = customer?.Email ?? J.Str(body?["email"]) ?? cart.Billing.Email ?? cart.Shipping?.Email;
         if (string.IsNullOrWhiteSpace(email))
         {
-            throw new ApiError(400, "\"%fieldName\" is required. Enter and try again.", new JsonObject { ["fieldName"] = "email" });
+            throw CustomerApi.Required("email");
         }
         foreach (var line in cart.Items)
         {
@@ -458,12 +451,10 @@ public static class CartApi
                 throw ApiError.Bad("Not all of your products are available in the requested quantity.");
             }
         }
-        var rate = store.Rate(cart.Carrier, cart.Method);
-        int id = store.Orders.Count == 0 ? 1 : store.Orders.Max(o => o.Id) + 1;
+        var (sub, discount, ship, grand) = store.Totals(cart);
         var order = new Order
         {
-            Id = id,
-            IncrementId = id.ToString("000000000"),
+            Id = store.Orders.Count == 0 ? 1 : store.Orders.Max(o => o.Id) + 1,
             CustomerId = cart.CustomerId,
             Email = email,
             Firstname = customer?.Firstname ?? cart.Billing.Firstname,
@@ -471,19 +462,18 @@ public static class CartApi
             Status = payment.Online ? "pending_payment" : "pending",
             Created = Store.Now,
             Ar = r.Ar,
-            Subtotal = store.Subtotal(cart),
-            Discount = store.Discount(cart),
-            ShippingAmount = isVirtual ? 0 : store.ShippingAmount(cart),
+            Subtotal = sub,
+            Discount = discount,
+            ShippingAmount = ship,
+            GrandTotal = grand,
             Coupon = cart.Coupon,
             Billing = cart.Billing.Copy(),
             Shipping = isVirtual ? null : cart.Shipping.Copy(),
-            ShippingMethod = rate == null || isVirtual ? null : rate.Carrier + "_" + rate.Method,
-            ShippingTitle = rate == null || isVirtual ? null : rate.CarrierTitle + " - " + rate.MethodTitle,
+            ShippingMethod = rate?.Code,
+            ShippingTitle = rate?.Title,
             Payment = payment.Code
         };
-        order.State = Store.StateOf(order.Status);
         order.Updated = order.Created;
-        order.GrandTotal = Math.Round(order.Subtotal + order.Discount + order.ShippingAmount, 2);
         foreach (var line in cart.Items)
         {
             var p = store.ProductBySku(line.Sku);
@@ -492,33 +482,27 @@ public static class CartApi
                 ItemId = store.NextId(), Sku = p.Sku, Name = p.NameIn(r.Ar), Type = p.Type, ProductId = p.Id,
                 Qty = line.Qty, Price = store.LinePrice(line), Bundle = line.Bundle
             });
-            p.Qty -= line.Qty;
-            foreach (var sel in (line.Bundle ?? new()).SelectMany(b => b.Selections))
+            foreach (var (product, taken) in store.StockTaken(p, line.Qty, line.Bundle))
             {
-                store.ProductBySku(p.Options.SelectMany(o => o.Links).First(l => l.Id == sel).Sku).Qty -= line.Qty;
+                product.Qty -= taken;
             }
         }
         order.History.Add(new StatusEntry { Id = store.NextId(), Status = order.Status, Created = order.Created });
         store.Orders.Add(order);
         cart.Active = false;
-        cart.Payment = payment.Code;
         return Res.Json(order.Id.ToString());
     }
 
+    /// <summary>Validates a quote address (a missing one lacks its first name) for the order.</summary>
     private static void Check(Store store, Address address, string prefix)
     {
-        if (address == null)
-        {
-            throw ApiError.Bad(prefix + "\"firstname\" is required. Enter and try again.");
-        }
         try
         {
-            CustomerApi.Validate(store, address);
+            CustomerApi.Validate(store, address ?? new Address());
         }
         catch (ApiError e)
         {
-            string field = e.Parameters is JsonObject o ? J.Str(o["fieldName"]) : J.Str(e.Parameters?[0]);
-            throw ApiError.Bad(prefix + e.Message.Replace("%fieldName", field).Replace("%value", field).Replace("%1", field));
+            throw ApiError.Bad(prefix + e.Text);
         }
     }
 }

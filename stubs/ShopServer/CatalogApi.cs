@@ -26,7 +26,7 @@ public static class CatalogApi
 
     private static Category FindCategory(Store store, string id) =>
         store.Categories.FirstOrDefault(c => c.Id.ToString() == id)
-        ?? throw ApiError.NotFound("No such entity with %fieldName = %fieldValue", "id", id);
+        ?? throw ApiError.NoSuchEntity("id", id);
 
     private static List<Category> ChildrenOf(Store store, int id) =>
         store.Categories.Where(c => c.Parent == id && c.Id != id).OrderBy(c => c.Pos).ThenBy(c => c.Id).ToList();
@@ -112,7 +112,7 @@ public static class CatalogApi
 
     // ---- products ----
 
-    private static Product FindProduct(Store store, string sku) =>
+    public static Product FindProduct(Store store, string sku) =>
         store.ProductBySku(sku) ?? throw ApiError.NotFound("The product that was requested doesn't exist. Verify the product and try again.");
 
     private static Res ProductSearch(Req r) => Criteria.Search(r, r.Store.Products, (p, field) => field switch

@@ -28,7 +28,7 @@ public static class CustomerApi
 
     private static Customer ById(Req r) =>
         r.Store.Customers.FirstOrDefault(c => c.Id.ToString() == r["id"])
-        ?? throw ApiError.NotFound("No such entity with %fieldName = %fieldValue", "customerId", r["id"]);
+        ?? throw ApiError.NoSuchEntity("customerId", r["id"]);
 
     private static Customer FindByEmail(Store store, string email) =>
         store.Customers.FirstOrDefault(c => string.Equals(c.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
@@ -120,7 +120,7 @@ public static class CustomerApi
                 var existing = customer.Addresses.FirstOrDefault(a => a.Id == id);
                 if (id > 0 && existing == null)
                 {
-                    throw ApiError.NotFound("No such entity with %fieldName = %fieldValue", "addressId", id.ToString());
+                    throw ApiError.NoSuchEntity("addressId", id.ToString());
                 }
                 var address = ReadAddress(r.Store, node, existing?.Copy() ?? new Address { Id = r.Store.NextId() });
                 Validate(r.Store, address);
@@ -167,7 +167,7 @@ public static class CustomerApi
         return Res.Raw("true");
     }
 
-    private static ApiError Required(string field) =>
+    public static ApiError Required(string field) =>
         new ApiError(400, "\"%fieldName\" is required. Enter and try again.", new JsonObject { ["fieldName"] = field });
 
     private static void CheckEmail(string email)
@@ -256,7 +256,8 @@ public static class CustomerApi
             }
         }
         var country = store.CountryById(a.CountryId)
-                      ?? throw ApiError.Bad("Invalid value of \"%value\" provided for the %fieldName field.", a.CountryId, "countryId");
+                      ?? throw new ApiError(400, "Invalid value of \"%value\" provided for the %fieldName field.",
+                          new JsonObject { ["fieldName"] = "countryId", ["value"] = a.CountryId });
         if (country.Regions.Count > 0 && a.RegionId == 0)
         {
             throw Required("regionId");

@@ -48,7 +48,6 @@ public static class OrderApi
         if (!string.IsNullOrEmpty(status))
         {
             order.Status = status;
-            order.State = Store.StateOf(status);
         }
         order.Updated = Store.Now;
         order.History.Add(new StatusEntry

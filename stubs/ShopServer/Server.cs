@@ -1,7 +1,7 @@
 // Stand-in for the shop's web host: serves the Magento 2 REST API, the PayTabs gateway and the
-// country calling-code service on 127.0.0.1. It reads each raw request target itself
-// (queries may arrive inside the path as %3F, see endpoints.md §0) and hands it to the routes of
-// CustomerApi, CatalogApi, CartApi, OrderApi and Gateways.
+// country calling-code service on 127.0.0.1. It reads each raw request target itself (the app
+// puts the whole "path?query" into UriBuilder.Path, so a query arrives inside the path after a
+// %3F) and hands it to the routes of CustomerApi, CatalogApi, CartApi, OrderApi and Gateways.
 using System.Net;
 using System.Text;
 using System.Text.Encodings.Web;
@@ -16,7 +16,7 @@ public sealed class Server
 {
     private readonly WebApplication _app;
 
-    public string BaseUrl { get; private set; }
+    public string BaseUrl => Store.BaseUrl;
 
     public Store Store { get; }
 
@@ -38,8 +38,7 @@ public sealed class Server
         await app.StartAsync();
         var address = app.Services.GetRequiredService<Microsoft.AspNetCore.Hosting.Server.IServer>()
             .Features.Get<IServerAddressesFeature>().Addresses.First();
-        server.BaseUrl = address.TrimEnd('/') + "/";
-        server.Store.BaseUrl = server.BaseUrl;
+        server.Store.BaseUrl = address.TrimEnd('/') + "/";
         return server;
     }
 
@@ -115,6 +114,26 @@ public sealed class ApiError : Exception
 
     public static ApiError NotFound(string message, params string[] p) => new ApiError(404, message, p);
     public static ApiError Bad(string message, params string[] p) => new ApiError(400, message, p);
+
+    public static ApiError NoSuchEntity(string field, string value) =>
+        NotFound("No such entity with %fieldName = %fieldValue", field, value);
+
+    /// <summary>The message with its named parameters filled in, as Magento renders it inside another message.</summary>
+    public string Text
+    {
+        get
+        {
+            string text = Message;
+            if (Parameters is JsonObject named)
+            {
+                foreach (var (name, value) in named)
+                {
+                    text = text.Replace("%" + name, J.Str(value));
+                }
+            }
+            return text;
+        }
+    }
 }
 
 public sealed class Res
@@ -185,11 +204,9 @@ public sealed class Req
             req.Segments.RemoveAt(req.Segments.Count - 1);
         }
         StripStore(req);
-        foreach (var pair in query.Split('&', StringSplitOptions.RemoveEmptyEntries))
+        foreach (var (name, value) in Pairs(query))
         {
-            int eq = pair.IndexOf('=');
-            string name = Decode(eq < 0 ? pair : pair.Substring(0, eq)).Trim();
-            req.Query.Add((name, eq < 0 ? "" : pair.Substring(eq + 1)));
+            req.Query.Add((name.Trim(), value));
         }
         string auth = ctx.Request.Headers.Authorization.ToString();
         if (auth.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase))
@@ -202,10 +219,9 @@ public sealed class Req
         }
         if ((ctx.Request.ContentType ?? "").Contains("form-urlencoded"))
         {
-            foreach (var pair in req.BodyText.Split('&', StringSplitOptions.RemoveEmptyEntries))
+            foreach (var (name, value) in Pairs(req.BodyText))
             {
-                int eq = pair.IndexOf('=');
-                req.Form[Decode(eq < 0 ? pair : pair.Substring(0, eq))] = eq < 0 ? "" : Decode(pair.Substring(eq + 1));
+                req.Form[name] = Decode(value);
             }
         }
         return req;
@@ -236,6 +252,14 @@ public sealed class Req
             s.RemoveRange(0, 2);
         }
     }
+
+    /// <summary>The pairs of "name=value&amp;...": the decoded name and the raw value ("" without '=').</summary>
+    private static IEnumerable<(string Name, string Raw)> Pairs(string text) =>
+        text.Split('&', StringSplitOptions.RemoveEmptyEntries).Select(pair =>
+        {
+            int eq = pair.IndexOf('=');
+            return (Decode(eq < 0 ? pair : pair.Substring(0, eq)), eq < 0 ? "" : pair.Substring(eq + 1));
+        });
 
     /// <summary>Percent-decodes a query part as PHP does ('+' is a space).</summary>
     public static string Decode(string raw) => Uri.UnescapeDataString(raw.Replace('+', ' '));

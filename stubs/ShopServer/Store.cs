@@ -1,6 +1,7 @@
 // Stand-in for the Magento 2 store's database: the catalogue, customers, carts (quotes), orders,
-// shipments and gateway payments, in memory, seeded from seed.json. Tests reach it through
-// Server.Store (set the app-version rows, mark a PayTabs payment paid, add a shipment, ...).
+// shipments and gateway payments, in memory, seeded from seed.json, and the rules of prices,
+// totals and stock. Tests reach it through Server.Store (set the app-version rows, mark a PayTabs
+// payment paid, set a product's stock, ...).
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -58,6 +59,9 @@ public sealed class Product
     public List<BundleOption> Options { get; set; } = new();
 
     public string NameIn(bool ar) => ar && !string.IsNullOrEmpty(Ar) ? Ar : Name;
+
+    /// <summary>The bundle selection with this id, in any of the options.</summary>
+    public BundleLink Link(int id) => Options.SelectMany(o => o.Links).FirstOrDefault(l => l.Id == id);
 
     /// <summary>The price a cart charges: special_price when it is set and lower.</summary>
     public double FinalPrice =>
@@ -152,8 +156,6 @@ public sealed class Cart
     public string Carrier { get; set; }
     public string Method { get; set; }
     public string Coupon { get; set; }
-    public string Payment { get; set; }
-    public string Email { get; set; }
 }
 
 public sealed class OrderLine
@@ -181,13 +183,21 @@ public sealed class StatusEntry
 public sealed class Order
 {
     public int Id { get; set; }
-    public string IncrementId { get; set; }
+    public string IncrementId => Id.ToString("000000000");
     public int? CustomerId { get; set; }
     public string Email { get; set; }
     public string Firstname { get; set; }
     public string Lastname { get; set; }
     public string Status { get; set; }
-    public string State { get; set; }
+
+    /// <summary>The state that goes with the status.</summary>
+    public string State => Status switch
+    {
+        "pending" => "new",
+        "handled" => "processing",
+        _ => Status
+    };
+
     public string Created { get; set; }
     public string Updated { get; set; }
     public bool Ar { get; set; }
@@ -228,6 +238,11 @@ public sealed class ShippingRate
     public string CarrierTitle { get; set; }
     public string MethodTitle { get; set; }
     public double Amount { get; set; }
+
+    /// <summary>The shipping method as an order names it: carrier_method.</summary>
+    public string Code => Carrier + "_" + Method;
+
+    public string Title => CarrierTitle + " - " + MethodTitle;
 }
 
 public sealed class PaymentOption
@@ -275,7 +290,6 @@ public sealed class Store
     public List<Shipment> Shipments { get; set; } = new();
     public List<Cart> Carts { get; } = new();
     public List<Payment> Payments { get; } = new();
-    public List<Dictionary<string, string>> ContactMessages { get; } = new();
 
     private int _nextId = 1000;
 
@@ -331,7 +345,7 @@ public sealed class Store
         }
         if (cart == null || !cart.Active)
         {
-            throw ApiError.NotFound("No such entity with %fieldName = %fieldValue", "cartId", masked);
+            throw ApiError.NoSuchEntity("cartId", masked);
         }
         return cart;
     }
@@ -353,36 +367,54 @@ public sealed class Store
     /// <summary>The customer's active quote, created when there is none (POST carts/mine).</summary>
     public Cart CustomerCart(Customer c) => Carts.FirstOrDefault(x => x.CustomerId == c.Id && x.Active) ?? NewCart(c.Id);
 
-    // ---- prices ----
+    // ---- prices, totals and stock ----
 
     public double LinePrice(CartLine line)
     {
         var p = ProductBySku(line.Sku);
         double price = p?.FinalPrice ?? 0;
-        foreach (var choice in line.Bundle ?? new())
+        foreach (var sel in (line.Bundle ?? new()).SelectMany(b => b.Selections))
         {
-            foreach (var sel in choice.Selections)
-            {
-                price += p.Options.SelectMany(o => o.Links).FirstOrDefault(l => l.Id == sel)?.Price ?? 0;
-            }
+            price += p.Link(sel)?.Price ?? 0;
         }
         return Math.Round(price, 2);
     }
 
-    public double Subtotal(Cart cart) => Math.Round(cart.Items.Sum(l => LinePrice(l) * l.Qty), 2);
-
-    public double Discount(Cart cart)
-    {
-        var coupon = Coupons.FirstOrDefault(c => string.Equals(c.Code, cart.Coupon, StringComparison.OrdinalIgnoreCase));
-        double sub = Subtotal(cart);
-        return coupon == null ? 0 : -Math.Round(Math.Min(sub, sub * coupon.Percent / 100 + coupon.Fixed), 2);
-    }
+    /// <summary>A coupon by its code, in any case.</summary>
+    public Coupon CouponByCode(string code) =>
+        Coupons.FirstOrDefault(c => string.Equals(c.Code, code, StringComparison.OrdinalIgnoreCase));
 
     public ShippingRate Rate(string carrier, string method) =>
         ShippingRates.FirstOrDefault(r => r.Carrier == carrier && r.Method == method);
 
-    public double ShippingAmount(Cart cart) =>
-        cart.Items.Count == 0 ? 0 : Rate(cart.Carrier, cart.Method)?.Amount ?? 0;
+    /// <summary>A cart of virtual products only: it takes no shipping address, method or charge.</summary>
+    public bool IsVirtual(Cart cart) =>
+        cart.Items.Count > 0 && cart.Items.All(l => ProductBySku(l.Sku).Type == "virtual");
+
+    /// <summary>The shipping method a cart is charged for: none for a virtual cart.</summary>
+    public ShippingRate RateOf(Cart cart) => IsVirtual(cart) ? null : Rate(cart.Carrier, cart.Method);
+
+    /// <summary>The totals a cart shows and its order keeps.</summary>
+    public (double Sub, double Discount, double Ship, double Grand) Totals(Cart cart) =>
+        Totals(cart.Items.Select(l => (LinePrice(l), l.Qty)), cart.Coupon, cart.Items.Count == 0 ? 0 : RateOf(cart)?.Amount ?? 0);
+
+    /// <summary>Subtotal, the coupon's discount (negative, at most the subtotal), shipping and grand total.</summary>
+    private (double Sub, double Discount, double Ship, double Grand) Totals(IEnumerable<(double Price, int Qty)> lines, string code, double ship)
+    {
+        double sub = Math.Round(lines.Sum(l => l.Price * l.Qty), 2);
+        var coupon = CouponByCode(code);
+        double discount = coupon == null ? 0 : -Math.Round(Math.Min(sub, sub * coupon.Percent / 100 + coupon.Fixed), 2);
+        return (sub, discount, ship, Math.Round(sub + discount + ship, 2));
+    }
+
+    /// <summary>What qty of a product (with these bundle choices) takes from stock: the product and
+    /// each selection, per product, a product picked twice taking twice the qty.</summary>
+    public List<(Product Product, int Qty)> StockTaken(Product p, int qty, List<BundleChoice> bundle)
+    {
+        var used = new List<Product> { p };
+        used.AddRange((bundle ?? new()).SelectMany(b => b.Selections).Select(s => ProductBySku(p.Link(s).Sku)));
+        return used.Where(x => x != null).GroupBy(x => x).Select(g => (g.Key, qty * g.Count())).ToList();
+    }
 
     /// <summary>Seeded orders name only sku and qty per line: fill in names, prices and totals.</summary>
     private void Reprice(Order order)
@@ -396,26 +428,16 @@ public sealed class Store
             line.ProductId = p.Id;
             line.Price = line.Price == 0 ? p.FinalPrice : line.Price;
         }
-        var rate = ShippingRates.First(r => r.Carrier + "_" + r.Method == order.ShippingMethod);
-        order.Subtotal = order.Lines.Sum(l => l.Price * l.Qty);
-        order.ShippingAmount = rate.Amount;
-        order.ShippingTitle = rate.CarrierTitle + " - " + rate.MethodTitle;
-        order.GrandTotal = order.Subtotal + order.ShippingAmount + order.Discount;
-        order.State = StateOf(order.Status);
+        var rate = ShippingRates.First(r => r.Code == order.ShippingMethod);
+        (order.Subtotal, order.Discount, order.ShippingAmount, order.GrandTotal) =
+            Totals(order.Lines.Select(l => (l.Price, l.Qty)), order.Coupon, rate.Amount);
+        order.ShippingTitle = rate.Title;
         order.Updated ??= order.Created;
-        order.IncrementId ??= order.Id.ToString("000000000");
         if (order.History.Count == 0)
         {
             order.History.Add(new StatusEntry { Id = NextId(), Status = order.Status, Created = order.Updated });
         }
     }
-
-    public static string StateOf(string status) => status switch
-    {
-        "pending" => "new",
-        "handled" => "processing",
-        _ => status
-    };
 
     // ---- for tests (take the lock themselves) ----
 
@@ -445,30 +467,6 @@ public sealed class Store
                 payment.Paid = true;
             }
             return payment;
-        }
-    }
-
-    /// <summary>Adds a shipment with one tracking number to an order; returns the shipment id.</summary>
-    public int AddShipment(int orderId, string carrierCode, string trackNumber, string title = null)
-    {
-        lock (Sync)
-        {
-            var shipment = new Shipment { Id = NextId(), OrderId = orderId, Created = Now };
-            shipment.Tracks.Add(new Track { Id = NextId(), Carrier = carrierCode, Number = trackNumber, Title = title ?? carrierCode });
-            Shipments.Add(shipment);
-            return shipment.Id;
-        }
-    }
-
-    /// <summary>Sets an order's status (and the matching state), e.g. "complete" to move it to history.</summary>
-    public void SetOrderStatus(int orderId, string status)
-    {
-        lock (Sync)
-        {
-            var order = OrderById(orderId);
-            order.Status = status;
-            order.State = StateOf(status);
-            order.Updated = Now;
         }
     }
 
