@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using CyreTo.Constants;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xunit;
@@ -15,54 +14,11 @@ namespace CyreTo.Tests
     /// <summary>Jobs 21 to 36: the account, the settings and the shop's content pages.</summary>
     public class AccountAndSettingsTests : AppTest
     {
-        private const string Pass = "Secret@123";
-
-        /// <summary>A customer of the shop with no orders, addresses or cart; returns the e-mail.</summary>
-        private static string NewCustomer()
-        {
-            string email = "c" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@shop.example";
-            lock (Store.Sync)
-            {
-                Store.Customers.Add(new ShopServer.Customer { Id = Store.NextId(), Email = email, Password = Pass, Firstname = "Nora", Lastname = "Saleh", Created = ShopServer.Store.Now });
-            }
-            return email;
-        }
-
-        private static ShopServer.Customer CustomerOf(string email)
-        {
-            lock (Store.Sync)
-            {
-                return Store.Customers.Single(c => c.Email == email);
-            }
-        }
-
-        private async Task Menu(string item)
-        {
-            await Tap("nav_bar_hamburg");
-            await Tap(item);
-        }
-
-        /// <summary>Signs in from the drawer and waits for the new Home.</summary>
-        private async Task SignIn(string email, string password = Pass)
-        {
-            await Menu(R.menuSIGNIN);
-            await Type(R.Email, email);
-            await Screen.Run($"type {Number("Entry : ")} {password}");
-            await Tap("[ " + R.menuSIGNIN);
-        }
-
-        private async Task Dismiss(string message)
-        {
-            await Shows(message);
-            await Tap("[ " + R.OK);
-        }
-
         [Fact]
         public async Task SignInMovesTheGuestCartIntoTheAccount()
         {
-            string email = NewCustomer();
-            await Tap("contact-lenses.jpg");
-            await Tap("daily.jpg");
+            string email = NewCustomer().Email;
+            await OpenDailyLenses();
             await Tap("add_to_cart2");
             await Back();
             await Back();
@@ -71,13 +27,13 @@ namespace CyreTo.Tests
             {
                 foreach (var (sku, qty) in lines.Skip(1))
                 {
-                    Store.GuestCart(Global.GuestQuoteID).Items.Add(new ShopServer.CartLine { ItemId = Store.NextId(), Sku = sku, Qty = qty });
+                    GuestCart().Items.Add(new ShopServer.CartLine { ItemId = Store.NextId(), Sku = sku, Qty = qty });
                 }
             }
 
             await SignIn(email, "Wrong@1234");
             await Dismiss(R.InvalidUsernamePassword);
-            await Screen.Run($"type {Number("Entry : ")} {Pass}");
+            await Type("Entry : ", CustomerPassword);
             using (var requests = new Requests())
             {
                 await Tap("[ " + R.menuSIGNIN);
@@ -89,7 +45,7 @@ namespace CyreTo.Tests
             lock (Store.Sync)
             {
                 Assert.Equal(lines, Store.CustomerCart(CustomerOf(email)).Items.Select(l => (l.Sku, l.Qty)).OrderBy(x => x.Item1));
-                Assert.Empty(Store.GuestCart(Global.GuestQuoteID).Items);
+                Assert.Empty(GuestCart().Items);
             }
         }
 
@@ -97,7 +53,7 @@ namespace CyreTo.Tests
         public async Task SignInWithAnEmptyFieldAsksForTheRequiredFields()
         {
             await Menu(R.menuSIGNIN);
-            await Type(R.Email, "demo@shop.example");
+            await Type(R.Email, DemoEmail);
             await Tap("[ " + R.menuSIGNIN);
             await Dismiss(R.RequiredFields);
             Assert.Contains("== LoginView ==", Text);
@@ -108,7 +64,7 @@ namespace CyreTo.Tests
         {
             await Menu(R.menuSIGNIN);
             await Tap(R.ForgotPassword);
-            await Type(R.EnterYourEmail, "demo@shop.example");
+            await Type(R.EnterYourEmail, DemoEmail);
             await Tap("[ " + R.Send);
             await Dismiss(R.EmailSent);
             Assert.DoesNotContain(R.EnterYourEmail, Text);
@@ -141,13 +97,13 @@ namespace CyreTo.Tests
         [Fact]
         public async Task CreateAnAccountThenSignedIn()
         {
-            string email = "n" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@shop.example";
+            string email = NewEmail("n");
             await Menu(R.menuSIGNIN);
             await Tap(R.Create_an_account);
             await Toggle("Switch:");
-            await FillSignUp(email, Pass, Pass + "x");
+            await FillSignUp(email, CustomerPassword, CustomerPassword + "x");
             await Dismiss(R.PasswordAndConfirmInvalid);
-            await Type("Confirm Password", Pass);
+            await Type("Confirm Password", CustomerPassword);
             await Tap("[ " + R.Create_an_account);
 
             await Shows("== HomeView ==");
@@ -161,11 +117,11 @@ namespace CyreTo.Tests
         {
             await Menu(R.menuSIGNIN);
             await Tap(R.Create_an_account);
-            await FillSignUp("lina.shop.example", Pass, Pass);
+            await FillSignUp("lina.shop.example", CustomerPassword, CustomerPassword);
             await Dismiss(R.InvalidEmail);
             await FillSignUp("lina@shop.example", "lina1234", "lina1234");
             await Dismiss(R.PasswordStrenthError);
-            await FillSignUp("demo@shop.example", Pass, Pass);
+            await FillSignUp(DemoEmail, CustomerPassword, CustomerPassword);
             await Dismiss(R.FaildTryAgain);
             Assert.Contains("== RegisterView ==", Text);
         }
@@ -173,7 +129,7 @@ namespace CyreTo.Tests
         [Fact]
         public async Task SignOutTurnsTheMenuBackToSignInAndEmptiesTheBadge()
         {
-            string email = NewCustomer();
+            string email = NewCustomer().Email;
             lock (Store.Sync)
             {
                 Store.CustomerCart(CustomerOf(email)).Items.Add(new ShopServer.CartLine { ItemId = Store.NextId(), Sku = "RENU-120", Qty = 2 });
@@ -192,7 +148,7 @@ namespace CyreTo.Tests
         [Fact]
         public async Task EditTheProfilesNamesEmailAndNewsletter()
         {
-            string email = NewCustomer();
+            string email = NewCustomer().Email;
             string newEmail = "x" + email;
             await SignIn(email);
             await Tap("tab_menu_profile");
@@ -210,10 +166,10 @@ namespace CyreTo.Tests
         [Fact]
         public async Task EditTheProfileRefusesAnEmptyNameAndAnInvalidEmail()
         {
-            string email = NewCustomer();
+            string email = NewCustomer().Email;
             await SignIn(email);
             await Tap("tab_menu_profile");
-            await Screen.Run($"type {Number(R.LastName + ":")}");
+            await Type(R.LastName + ":", "");
             await Tap("[ " + R.Update);
             await Dismiss(R.RequiredFields);
             await Type(R.LastName + ":", "Karim");
@@ -234,13 +190,13 @@ namespace CyreTo.Tests
         [Fact]
         public async Task ChangeThePasswordRefusesAWeakOneAndKeepsAStrongOne()
         {
-            string email = NewCustomer();
+            string email = NewCustomer().Email;
             await SignIn(email);
             await Tap("tab_menu_profile");
             await Tap(R.ChangePassword);
-            await ChangePassword(Pass, "abcdefgh", "abcdefgh");
+            await ChangePassword(CustomerPassword, "abcdefgh", "abcdefgh");
             await Dismiss(R.PasswordStrenthError);
-            await ChangePassword(Pass, "New@54321", "New@54321");
+            await ChangePassword(CustomerPassword, "New@54321", "New@54321");
             await Dismiss(R.DataUpdated);
             Assert.Equal("New@54321", CustomerOf(email).Password);
             Assert.DoesNotContain(R.OldPassword, Text);
@@ -249,23 +205,23 @@ namespace CyreTo.Tests
         [Fact]
         public async Task ChangeThePasswordAsksForTheOldOneAMatchingConfirmationAndTheRightOldOne()
         {
-            string email = NewCustomer();
+            string email = NewCustomer().Email;
             await SignIn(email);
             await Tap("tab_menu_profile");
             await Tap(R.ChangePassword);
             await ChangePassword("", "New@54321", "New@54321");
             await Dismiss(R.OldPasswordRequired);
-            await ChangePassword(Pass, "New@54321", "New@54320");
+            await ChangePassword(CustomerPassword, "New@54321", "New@54320");
             await Dismiss(R.PasswordAndConfirmInvalid);
             await ChangePassword("Wrong@1234", "New@54321", "New@54321");
             await Dismiss(R.FaildTryAgain);
-            Assert.Equal(Pass, CustomerOf(email).Password);
+            Assert.Equal(CustomerPassword, CustomerOf(email).Password);
         }
 
         [Fact]
         public async Task SavedAddressesAreAddedEditedAndDeleted()
         {
-            string email = NewCustomer();
+            string email = NewCustomer().Email;
             await SignIn(email);
             await Tap("tab_menu_profile");
             await Tap(R.Addresses);
@@ -295,12 +251,18 @@ namespace CyreTo.Tests
             Assert.Empty(CustomerOf(email).Addresses);
         }
 
+        /// <summary>Signs in as the demo customer and opens <paramref name="list"/> (current orders or history) of the profile tab.</summary>
+        private async Task OpenDemoOrders(string list)
+        {
+            await SignIn(DemoEmail, DemoPassword);
+            await Tap("tab_menu_profile");
+            await Tap(list);
+        }
+
         [Fact]
         public async Task CurrentOrdersReorderIntoTheCartAndTrackWithTheCarrier()
         {
-            await SignIn("demo@shop.example", "Demo@1234");
-            await Tap("tab_menu_profile");
-            await Tap(R.CurrentOrder);
+            await OpenDemoOrders(R.CurrentOrder);
             await Shows("#000000002  في المعالجة");
             Assert.DoesNotContain("#000000001", Text);
 
@@ -308,7 +270,7 @@ namespace CyreTo.Tests
             await Shows("WebView http://www.smsaexpress.com/arabic/TrackAr.aspx?tracknumbers=290012345678");
             await Tap("navbar_back_trans");
 
-            int Qty(string sku) => Store.CustomerCart(CustomerOf("demo@shop.example")).Items.Where(l => l.Sku == sku).Sum(l => l.Qty);
+            int Qty(string sku) => Store.CustomerCart(CustomerOf(DemoEmail)).Items.Where(l => l.Sku == sku).Sum(l => l.Qty);
             int before;
             lock (Store.Sync)
             {
@@ -330,9 +292,7 @@ namespace CyreTo.Tests
             track.Carrier = "custom";
             try
             {
-                await SignIn("demo@shop.example", "Demo@1234");
-                await Tap("tab_menu_profile");
-                await Tap(R.CurrentOrder);
+                await OpenDemoOrders(R.CurrentOrder);
                 await Tap("[ " + R.TrackOrder);
                 await Dismiss(R.NoTrackingFound);
                 Assert.Contains("== OrderCurrentView ==", Text);
@@ -346,9 +306,7 @@ namespace CyreTo.Tests
         [Fact]
         public async Task OrderHistoryListsTheCompletedOrders()
         {
-            await SignIn("demo@shop.example", "Demo@1234");
-            await Tap("tab_menu_profile");
-            await Tap(R.History);
+            await OpenDemoOrders(R.History);
             await Shows("#000000001  complete");
             Assert.DoesNotContain("#000000002", Text);
             await Tap("[ " + R.TrackOrder);
@@ -358,7 +316,7 @@ namespace CyreTo.Tests
         [Fact]
         public async Task OrderListsOfACustomerWithoutOrdersSayNoItemsFound()
         {
-            await SignIn(NewCustomer());
+            await SignIn(NewCustomer().Email);
             await Tap("tab_menu_profile");
             await Tap(R.CurrentOrder);
             await Shows(R.NoItemsFound);
@@ -370,9 +328,7 @@ namespace CyreTo.Tests
         [Fact]
         public async Task OrderDetailsShowAddressPaymentShippingAndTotals()
         {
-            await SignIn("demo@shop.example", "Demo@1234");
-            await Tap("tab_menu_profile");
-            await Tap(R.CurrentOrder);
+            await OpenDemoOrders(R.CurrentOrder);
             await Tap("[ " + R.ViewOrder);
             await Shows("== OrderDetailsView ==");
             foreach (string line in new[] { "Renu Multi-Purpose Solution 360 ml  الكمية  1  35 SAR", "Acuvue Oasys 6 Pack  الكمية  1  120 SAR",
@@ -477,10 +433,7 @@ namespace CyreTo.Tests
                 await Menu(R.menuABOUTUS);
                 await Dismiss(R.CheckInternetConnection);
                 await Tap("navbar_back_trans");
-                await Menu(R.menuSIGNIN);
-                await Type(R.Email, "demo@shop.example");
-                await Screen.Run($"type {Number("Entry : ")} Demo@1234");
-                await Tap("[ " + R.menuSIGNIN);
+                await SignIn(DemoEmail, DemoPassword);
                 await Dismiss(R.CheckInternetConnection);
                 Assert.Contains("== LoginView ==", Text);
             }

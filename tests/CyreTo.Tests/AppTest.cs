@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Android.Host;
@@ -11,24 +9,21 @@ using CyreTo.Constants;
 using CyreTo.Models;
 using CyreTo.Services;
 using Xunit;
+using R = CyreTo.AppResources.Resources;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace CyreTo.Tests
 {
     /// <summary>
-    /// One shop server for the test run, on a port chosen before the app reads its settings
-    /// (ApiConstants reads CYRETO_SHOP_URL and the other bases once per process).
+    /// One shop server for the test run, on a free port; its address is set for the app before the
+    /// first launch (ApiConstants reads CYRETO_SHOP_URL and the other bases once per process).
     /// </summary>
     public static class Shop
     {
         private static readonly Lazy<ShopServer.Server> _server = new Lazy<ShopServer.Server>(() =>
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            var server = ShopServer.Server.StartAsync(port).GetAwaiter().GetResult();
+            var server = ShopServer.Server.StartAsync().GetAwaiter().GetResult();
             Environment.SetEnvironmentVariable("CYRETO_SHOP_URL", server.BaseUrl);
             Environment.SetEnvironmentVariable("CYRETO_PAYMENT_URL", server.BaseUrl);
             Environment.SetEnvironmentVariable("CYRETO_COUNTRY_URL", server.BaseUrl);
@@ -46,6 +41,14 @@ namespace CyreTo.Tests
     /// </summary>
     public abstract class AppTest : IAsyncLifetime
     {
+        /// <summary>The shop's demo customer, who has orders.</summary>
+        protected const string DemoEmail = "demo@shop.example";
+
+        protected const string DemoPassword = "Demo@1234";
+
+        /// <summary>The password of the customers <see cref="NewCustomer"/> adds.</summary>
+        protected const string CustomerPassword = "Secret@123";
+
         protected Screen Screen { get; private set; }
 
         protected string DataFolder { get; private set; }
@@ -119,27 +122,36 @@ namespace CyreTo.Tests
 
         protected string Text => Screen.Render();
 
-        /// <summary>The number of the control shown before the first place <paramref name="text"/> appears.</summary>
-        protected int Number(string text)
+        /// <summary>
+        /// The number of the control shown before <paramref name="text"/> on its line: the first
+        /// such line, or with <paramref name="after"/>, the first from the line showing that on.
+        /// </summary>
+        protected int Number(string text, string after = null)
         {
             string screen = Screen.Render();
-            foreach (string line in screen.Split('\n'))
+            string[] lines = screen.Split('\n');
+            int start = after == null ? 0 : Array.FindIndex(lines, l => l.Contains(after, StringComparison.Ordinal));
+            for (int i = start; start >= 0 && i < lines.Length; i++)
             {
-                int at = line.IndexOf(text, StringComparison.Ordinal);
+                int at = lines[i].IndexOf(text, StringComparison.Ordinal);
                 if (at < 0)
                 {
                     continue;
                 }
-                Match number = Regex.Matches(line.Substring(0, at + text.Length), @"\[(\d+)\]").LastOrDefault();
+                Match number = Regex.Matches(lines[i].Substring(0, at + text.Length), @"\[(\d+)\]").LastOrDefault();
                 if (number != null)
                 {
                     return int.Parse(number.Groups[1].Value);
                 }
             }
-            throw new Xunit.Sdk.XunitException($"No control shows \"{text}\" on:\n{screen}");
+            string where = after == null ? "" : $" from the line showing \"{after}\"";
+            throw new Xunit.Sdk.XunitException($"No control shows \"{text}\"{where} on:\n{screen}");
         }
 
         protected Task Tap(string text) => Screen.Run("tap " + Number(text));
+
+        /// <summary>Taps the first control showing <paramref name="text"/> from the line showing <paramref name="anchor"/> on.</summary>
+        protected Task TapAfter(string anchor, string text) => Screen.Run("tap " + Number(text, anchor));
 
         protected Task Type(string text, string value) => Screen.Run($"type {Number(text)} {value}");
 
@@ -152,6 +164,98 @@ namespace CyreTo.Tests
         protected async Task Shows(string text, int seconds = 10)
         {
             Assert.True(await Screen.WaitFor(text, TimeSpan.FromSeconds(seconds)), $"\"{text}\" not shown on:\n{Screen.Render()}");
+        }
+
+        /// <summary>Waits for the dialog showing <paramref name="message"/> and answers it with its OK button.</summary>
+        protected async Task Dismiss(string message)
+        {
+            await Shows(message);
+            await Tap("[ " + R.OK);
+        }
+
+        /// <summary>Opens the drawer and taps <paramref name="item"/>.</summary>
+        protected async Task Menu(string item)
+        {
+            await Tap("nav_bar_hamburg");
+            await Tap(item);
+        }
+
+        /// <summary>
+        /// Signs in on the login page, opened from the drawer or, with
+        /// <paramref name="fromProfileTab"/>, from the profile tab's link.
+        /// </summary>
+        protected async Task SignIn(string email, string password = CustomerPassword, bool fromProfileTab = false)
+        {
+            if (fromProfileTab)
+            {
+                await Tap(R.PROFILE);
+                await Tap(R.LoginHereOrCreateNewAccount);
+            }
+            else
+            {
+                await Menu(R.menuSIGNIN);
+            }
+            await Type(R.Email, email);
+            await Type("Entry : ", password);
+            await Tap("[ " + R.menuSIGNIN);
+        }
+
+        /// <summary>Home's contact lenses, then their daily lenses list.</summary>
+        protected async Task OpenDailyLenses()
+        {
+            await Shows("contact-lenses.jpg");
+            await Tap("contact-lenses.jpg");
+            await Tap("daily.jpg");
+        }
+
+        // ---- the shop's data ----
+
+        /// <summary>An e-mail address no customer or order of the shop has yet.</summary>
+        protected static string NewEmail(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 10) + "@shop.example";
+
+        /// <summary>
+        /// A customer of the shop (Mona Saleh) with no orders or cart, and with no address or,
+        /// with <paramref name="withAddress"/>, one saved (default) address in Jeddah.
+        /// </summary>
+        protected static ShopServer.Customer NewCustomer(bool withAddress = false)
+        {
+            lock (Store.Sync)
+            {
+                var customer = new ShopServer.Customer
+                {
+                    Id = Store.NextId(), Email = NewEmail("c"), Password = CustomerPassword, Firstname = "Mona", Lastname = "Saleh", Created = ShopServer.Store.Now
+                };
+                if (withAddress)
+                {
+                    var address = new ShopServer.Address
+                    {
+                        Id = Store.NextId(), Firstname = "Mona", Lastname = "Saleh", Telephone = "00966 555000111",
+                        Street = { "Tahlia Street 5" }, City = "Jeddah", RegionId = 602, Region = "Makkah", Postcode = "23434", CountryId = "SA"
+                    };
+                    customer.Addresses.Add(address);
+                    customer.DefaultBilling = address.Id;
+                    customer.DefaultShipping = address.Id;
+                }
+                Store.Customers.Add(customer);
+                return customer;
+            }
+        }
+
+        protected static ShopServer.Customer CustomerOf(string email)
+        {
+            lock (Store.Sync)
+            {
+                return Store.Customers.Single(c => c.Email == email);
+            }
+        }
+
+        /// <summary>The shop's cart of this phone's guest (there must be exactly one).</summary>
+        protected static ShopServer.Cart GuestCart()
+        {
+            lock (Store.Sync)
+            {
+                return Store.Carts.Single(c => c.Masked == Global.GuestQuoteID);
+            }
         }
     }
 }

@@ -1,23 +1,19 @@
-using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using CyreTo.Constants;
 using CyreTo.Views;
 using ShopServer;
 using Xunit;
+using R = CyreTo.AppResources.Resources;
 
 namespace CyreTo.Tests
 {
     /// <summary>Cart and checkout (issue 10, jobs 15 to 20), in the app's default Arabic.</summary>
     public class CartAndCheckoutTests : AppTest
     {
-        private const string Added = "» Toast: تمت إضافة المنتج إلى السلة.";
-        private const string OutOfStock = "غير متوفر في المخزون";
-        private const string RequiredFields = "يرجى تعبئة جميع الحقول المطلوبة.";
-        private const string OrderSucceeded = "تم إرسال طلبك بنجاح.";
-        private const string OrderFailed = "تعذر إتمام طلبك.";
-        private const string PayMyBill = "[ ادفع فاتورتي ]";
+        // Read when used: the resources' culture is the app's (Arabic) once it has started.
+        private static string Added => "» Toast: " + R.ProductAddedToCart;
+        private static string PayMyBill => "[ " + R.PayMyBill + " ]";
 
         [Fact]
         public async Task AddToCartAsGuestShowsTheToastAndTheBadgeCountsTheItems()
@@ -39,11 +35,10 @@ namespace CyreTo.Tests
             {
                 await AddDailyLenses("acuvue-moist.jpg");
                 await TapAfter("acuvue-moist.jpg", "add_to_cart2");
-                await Shows(OutOfStock);
-                await Tap("موافق");
+                await Dismiss(R.OutOfStock);
                 await OpenCart();
                 await TapAfter("acuvue-moist.jpg", "plus_icon");
-                await Shows(OutOfStock);
+                await Shows(R.OutOfStock);
                 Assert.Equal(1, GuestCart().Items.Single().Qty);
             }
             finally
@@ -67,10 +62,10 @@ namespace CyreTo.Tests
             Assert.Equal(1, GuestCart().Items.First().Qty);
 
             Assert.DoesNotContain("delete_icon", Text);
-            await Tap("تعديل سلتي");
+            await Tap(R.EditMyCart);
             await TapAfter("acuvue-moist.jpg", "delete_icon");
             await TapAfter("acuvue-trueye.jpg", "delete_icon");
-            await Shows("لا توجد منتجات.");
+            await Shows(R.NoItemsFound);
             Assert.Contains("circle_xxl) 0 السلة", Text);
             Assert.DoesNotContain(PayMyBill, Text);
             Assert.Empty(GuestCart().Items);
@@ -83,24 +78,22 @@ namespace CyreTo.Tests
             await OpenCart();
             await Tap(PayMyBill);
             await Tap(PayMyBill);
-            await Shows(RequiredFields);
-            await Tap("موافق");
+            await Dismiss(R.RequiredFields);
 
-            string email = NewEmail();
-            await Tap("إضافة عنوان جديد");
+            string email = NewEmail("guest-");
+            await Tap(R.AddNewAddress);
             await FillGuestAddress(email, lastName: "");
-            await Tap("إضافة جديد");
-            await Shows(RequiredFields);
-            await Tap("موافق");
+            await Tap(R.AddNew);
+            await Dismiss(R.RequiredFields);
             await Type("Last name", "Ali");
-            await Tap("إضافة جديد");
+            await Tap(R.AddNew);
             await Shows("Riyadh - King Fahd Road - 00966 501234567");
 
-            await Pick("طريقة الشحن", 1);
+            await Pick(R.ShippingMethod, 1);
             await Shows("الإجمالي  125٫00");
-            await Pick("طريقة الدفع", 0);
+            await Pick(R.PaymentMethod, 0);
             await Tap(PayMyBill);
-            await Shows(OrderSucceeded);
+            await Shows(R.OrderSucceeded);
 
             Order order = Store.OrdersOf(email).Single();
             Assert.Equal(("pending", "smsashipping_smsashipping", "cashondelivery", 125.0), (order.Status, order.ShippingMethod, order.Payment, order.GrandTotal));
@@ -114,23 +107,21 @@ namespace CyreTo.Tests
             await AddDailyLenses("acuvue-moist.jpg");
             await OpenCart();
             await Tap(PayMyBill);
-            await Tap("إضافة عنوان جديد");
-            string email = NewEmail();
+            await Tap(R.AddNewAddress);
+            string email = NewEmail("guest-");
             await FillGuestAddress(email, zone: false);
-            await Tap("إضافة جديد");
-            await Shows(RequiredFields);
-            await Tap("موافق");
+            await Tap(R.AddNew);
+            await Dismiss(R.RequiredFields);
 
             await Pick("Country", 1);
             await Shows("00971");
             Assert.DoesNotContain("Zone", Text);
             await Type("Email:", "");
-            await Tap("إضافة جديد");
-            await Shows(RequiredFields);
-            await Tap("موافق");
+            await Tap(R.AddNew);
+            await Dismiss(R.RequiredFields);
 
             await Type("Email:", email);
-            await Tap("إضافة جديد");
+            await Tap(R.AddNew);
             await Shows("Riyadh - King Fahd Road - 00971 501234567");
             Assert.Equal(("AE", email), (Global.GuestAddress.country_id, Global.GuestAddress.email));
         }
@@ -138,12 +129,8 @@ namespace CyreTo.Tests
         [Fact]
         public async Task SignedInCheckoutWithTheSavedAddressPlacesTheOrder()
         {
-            Customer customer = NewCustomer();
-            await Tap("حسابي");
-            await Tap("سجل الدخول هنا");
-            await Type("البريد الإلكتروني", customer.Email);
-            await Type("Entry : ", customer.Password);
-            await Tap("[ تسجيل الدخول ]");
+            Customer customer = NewCustomer(withAddress: true);
+            await SignIn(customer.Email, customer.Password, fromProfileTab: true);
             await AddDailyLenses("acuvue-trueye.jpg");
             lock (Store.Sync)
             {
@@ -153,11 +140,11 @@ namespace CyreTo.Tests
             await OpenCart();
             await Tap(PayMyBill);
             await Shows("عنوان الشحن: Mona Saleh : Jeddah - Tahlia Street 5 - 00966 555000111");
-            await Pick("طريقة الشحن", 0);
+            await Pick(R.ShippingMethod, 0);
             await Shows("الإجمالي  285٫00");
-            await Pick("طريقة الدفع", 0);
+            await Pick(R.PaymentMethod, 0);
             await Tap(PayMyBill);
-            await Shows(OrderSucceeded);
+            await Shows(R.OrderSucceeded);
 
             Order order = Store.OrdersOf(customer.Email).Single();
             Assert.Equal((customer.Id, "tablerate_bestway", 285.0), (order.CustomerId, order.ShippingMethod, order.GrandTotal));
@@ -169,7 +156,7 @@ namespace CyreTo.Tests
         {
             string email = await GuestCheckoutWithPayTabs(paid: true);
 
-            await Shows(OrderSucceeded);
+            await Shows(R.OrderSucceeded);
             Order order = Store.OrdersOf(email).Single();
             Assert.Equal("processing", order.Status);
             Assert.Equal("processing", order.History.Last().Status);
@@ -188,9 +175,9 @@ namespace CyreTo.Tests
         {
             string email = await GuestCheckoutWithPayTabs(paid: false);
 
-            await Shows(OrderFailed);
+            await Shows(R.OrderFailed);
             Assert.Equal("pending_payment", Store.OrdersOf(email).Single().Status);
-            await Tap("متابعة التسوق");
+            await Tap(R.ContinueShopping);
             await Shows("banner-bella.jpg");
             Assert.Equal("HomeView", Screen.CurrentPage.GetType().Name);
             Assert.Contains("tab_menu_home_selected", Text);
@@ -199,9 +186,7 @@ namespace CyreTo.Tests
         /// <summary>Adds each product (by its image) of the daily lenses list to the cart.</summary>
         private async Task AddDailyLenses(params string[] images)
         {
-            await Shows("contact-lenses.jpg");
-            await Tap("contact-lenses.jpg");
-            await Tap("daily.jpg");
+            await OpenDailyLenses();
             foreach (string image in images)
             {
                 await TapAfter(image, "add_to_cart2");
@@ -227,10 +212,7 @@ namespace CyreTo.Tests
                 await Type("Last name", lastName);
             }
             await Type("Telephone", "501234567");
-            if (email != "")
-            {
-                await Type("Email:", email);
-            }
+            await Type("Email:", email);
             if (zone)
             {
                 await Pick("Zone", 0);
@@ -245,16 +227,16 @@ namespace CyreTo.Tests
         /// </summary>
         private async Task<string> GuestCheckoutWithPayTabs(bool paid)
         {
-            string email = NewEmail();
+            string email = NewEmail("guest-");
             await AddDailyLenses("acuvue-moist.jpg");
             await OpenCart();
             await Tap(PayMyBill);
-            await Tap("إضافة عنوان جديد");
+            await Tap(R.AddNewAddress);
             await FillGuestAddress(email);
-            await Tap("إضافة جديد");
-            await Pick("طريقة الشحن", 0);
+            await Tap(R.AddNew);
+            await Pick(R.ShippingMethod, 0);
             await Shows("PayTabs");
-            await Pick("طريقة الدفع", 1);
+            await Pick(R.PaymentMethod, 1);
             if (paid)
             {
                 await Screen.OnUi(() => Xamarin.Forms.Application.Current.PageAppearing += (s, page) =>
@@ -267,48 +249,6 @@ namespace CyreTo.Tests
             }
             await Tap(PayMyBill);
             return email;
-        }
-
-        /// <summary>Taps the first control showing <paramref name="text"/> at or after the line showing <paramref name="anchor"/>.</summary>
-        private Task TapAfter(string anchor, string text)
-        {
-            string screen = Text;
-            int at = screen.IndexOf(anchor, StringComparison.Ordinal);
-            int line = at < 0 ? -1 : screen.LastIndexOf('\n', at) + 1;
-            int found = line < 0 ? -1 : screen.IndexOf(text, line, StringComparison.Ordinal);
-            Match number = found < 0 ? null : Regex.Matches(screen.Substring(line, found - line), @"\[(\d+)\]").LastOrDefault();
-            Assert.True(number != null, $"No \"{text}\" after \"{anchor}\" on:\n{screen}");
-            return Screen.Run("tap " + number.Groups[1].Value);
-        }
-
-        private static string NewEmail() => "guest-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com";
-
-        private static Cart GuestCart()
-        {
-            lock (Store.Sync)
-            {
-                return Store.Carts.Single(c => c.Masked == Global.GuestQuoteID);
-            }
-        }
-
-        /// <summary>A customer of this test with one saved (default) address in Jeddah.</summary>
-        private static Customer NewCustomer()
-        {
-            lock (Store.Sync)
-            {
-                var address = new ShopServer.Address
-                {
-                    Id = Store.NextId(), Firstname = "Mona", Lastname = "Saleh", Telephone = "00966 555000111",
-                    Street = { "Tahlia Street 5" }, City = "Jeddah", RegionId = 602, Region = "Makkah", Postcode = "23434", CountryId = "SA"
-                };
-                var customer = new Customer
-                {
-                    Id = Store.NextId(), Email = NewEmail(), Password = "Mona@1234", Firstname = "Mona", Lastname = "Saleh",
-                    DefaultBilling = address.Id, DefaultShipping = address.Id, Addresses = { address }
-                };
-                Store.Customers.Add(customer);
-                return customer;
-            }
         }
     }
 }

@@ -67,7 +67,7 @@ namespace CyreTo.Tests
         {
             await Tap("العروض");
             await Shows("أكيوفيو أوازيس 6 عدسات");
-            await Screen.Run("tap " + NumberAfter("أكيوفيو أوازيس 6 عدسات", "add_to_cart2"));
+            await TapAfter("أكيوفيو أوازيس 6 عدسات", "add_to_cart2");
             await Shows("(image circle_xxl) 1 السلة");
 
             await Tap("السلة");
@@ -86,46 +86,17 @@ namespace CyreTo.Tests
         [Fact]
         public async Task UpdatePromptOffersTheStoreOnceForANewerAndroidVersion()
         {
-            try
+            await AnswerUpdatePrompt("2.0", false, Resources.OK, async () =>
             {
-                Store.SetAppVersion("1.0", "2.0");
-                await Launch();
-
-                await Shows(Resources.AppVersionMsg);
-                await Tap(Resources.OK);
-                await Shows("» Opened market://details/?id=CyreTo");
-
-                await TapItem("العدسات اللاصقة");
-                await Back();
                 await Shows("العناية بالعدسات");
                 Assert.DoesNotContain(Resources.AppVersionMsg, Text);
-            }
-            finally
-            {
-                Store.SetAppVersion("1.0", "1.0");
-            }
+            });
         }
 
         [Fact]
         public async Task MandatoryUpdateOpensTheStoreAfterLaterAndAsksAgain()
         {
-            try
-            {
-                Store.SetAppVersion("1.0", "1.5", mandatory: true);
-                await Launch();
-
-                await Shows(Resources.AppVersionMsg);
-                await Tap(Resources.Later);
-                await Shows("» Opened market://details/?id=CyreTo");
-
-                await TapItem("العدسات اللاصقة");
-                await Back();
-                await Shows(Resources.AppVersionMsg);
-            }
-            finally
-            {
-                Store.SetAppVersion("1.0", "1.0");
-            }
+            await AnswerUpdatePrompt("1.5", true, Resources.Later, () => Shows(Resources.AppVersionMsg));
         }
 
         [Fact]
@@ -179,8 +150,7 @@ namespace CyreTo.Tests
             Assert.Equal(1, background.StrokeWidth);
 
             await Back();
-            await Tap("nav_bar_hamburg");
-            await Tap("الإعدادات");
+            await Menu(Resources.menuSETTINGS);
             CustomSwitch notifications = await Find<CustomSwitch>();
             var switchRenderer = (CustomSwitchRenderer)Platform.GetRenderer(notifications);
             Assert.Equal(Resource.Style.SwitchStyle, Assert.IsType<ContextThemeWrapper>(switchRenderer.Control.Context).ThemeResId);
@@ -189,12 +159,7 @@ namespace CyreTo.Tests
         [Fact]
         public async Task RendererAlignsTheAddressPickers()
         {
-            await Tap("حسابي");
-            await Tap("سجل الدخول هنا");
-            int email = Number("البريد الإلكتروني:");
-            await Screen.Run($"type {email} demo@shop.example");
-            await Screen.Run($"type {email + 1} Demo@1234");
-            await Tap("[ تسجيل الدخول ]");
+            await SignIn(DemoEmail, DemoPassword, fromProfileTab: true);
             await Tap("حسابي");
             await Tap("العناوين");
             await Tap("إضافة عنوان جديد");
@@ -359,7 +324,7 @@ namespace CyreTo.Tests
 
             lock (Store.Sync)
             {
-                ShopServer.CartLine line = Store.Carts.Single(c => c.Masked == Global.GuestQuoteID).Items.Single();
+                ShopServer.CartLine line = GuestCart().Items.Single();
                 Assert.Equal("ACU-ASTIG", line.Sku);
                 Assert.Equal(2, line.Bundle.Count);
             }
@@ -383,7 +348,7 @@ namespace CyreTo.Tests
         public async Task FavouriteIconChangesAndIsRememberedAfterARestart()
         {
             await Tap("العروض");
-            await Screen.Run("tap " + NumberAfter("أكيوفيو أوازيس 6 عدسات", "add_to_favourite"));
+            await TapAfter("أكيوفيو أوازيس 6 عدسات", "add_to_favourite");
             Assert.Equal("added_to_favourite", IconAfter("أكيوفيو أوازيس 6 عدسات"));
 
             await Launch();
@@ -391,11 +356,37 @@ namespace CyreTo.Tests
             await Shows("أكيوفيو أوازيس 6 عدسات");
             Assert.Equal("added_to_favourite", IconAfter("أكيوفيو أوازيس 6 عدسات"));
 
-            await Screen.Run("tap " + NumberAfter("أكيوفيو أوازيس 6 عدسات", "added_to_favourite"));
+            await TapAfter("أكيوفيو أوازيس 6 عدسات", "added_to_favourite");
             Assert.DoesNotContain("added_to_favourite", Text);
         }
 
         // ---- helpers ----
+
+        /// <summary>
+        /// Launches with the store's Android version at <paramref name="latest"/> (1.0 installed),
+        /// answers the update prompt with <paramref name="answer"/>, which opens the app store, opens
+        /// a category and comes back; <paramref name="onHome"/> then checks Home. The version is reset.
+        /// </summary>
+        private async Task AnswerUpdatePrompt(string latest, bool mandatory, string answer, Func<Task> onHome)
+        {
+            try
+            {
+                Store.SetAppVersion("1.0", latest, mandatory);
+                await Launch();
+
+                await Shows(Resources.AppVersionMsg);
+                await Tap(answer);
+                await Shows("» Opened market://details/?id=CyreTo");
+
+                await TapItem("العدسات اللاصقة");
+                await Back();
+                await onHome();
+            }
+            finally
+            {
+                Store.SetAppVersion("1.0", "1.0");
+            }
+        }
 
         /// <summary>Taps the list item (tile) that shows <paramref name="name"/>.</summary>
         private Task TapItem(string name)
@@ -404,23 +395,6 @@ namespace CyreTo.Tests
             int at = screen.IndexOf(name, StringComparison.Ordinal);
             Assert.True(at >= 0, $"\"{name}\" not shown on:\n{screen}");
             return Screen.Run("tap " + Regex.Matches(screen.Substring(0, at), @"\[(\d+)\]").Last().Groups[1].Value);
-        }
-
-        /// <summary>The number of the first <paramref name="control"/> shown from the line showing <paramref name="item"/> on.</summary>
-        private int NumberAfter(string item, string control)
-        {
-            string[] lines = Text.Split('\n');
-            int start = Array.FindIndex(lines, l => l.Contains(item));
-            for (int i = Math.Max(start, 0); start >= 0 && i < lines.Length; i++)
-            {
-                int at = lines[i].IndexOf(control, StringComparison.Ordinal);
-                Match number = at < 0 ? null : Regex.Matches(lines[i].Substring(0, at), @"\[(\d+)\]").LastOrDefault();
-                if (number != null)
-                {
-                    return int.Parse(number.Groups[1].Value);
-                }
-            }
-            throw new Xunit.Sdk.XunitException($"No {control} after \"{item}\" on:\n{Text}");
         }
 
         /// <summary>The favourite icon of the product tile showing <paramref name="item"/>.</summary>
