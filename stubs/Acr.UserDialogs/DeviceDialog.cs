@@ -10,12 +10,11 @@ namespace Acr.UserDialogs
     {
         private readonly TaskCompletionSource<int> _answer = new TaskCompletionSource<int>(TaskCreationOptions.RunContinuationsAsynchronously);
 
-        internal DeviceDialog(string title, string message, IReadOnlyList<string> buttons, bool isToast)
+        internal DeviceDialog(string title, string message, IReadOnlyList<string> buttons)
         {
             Title = title;
             Message = message;
             Buttons = buttons;
-            IsToast = isToast;
         }
 
         public string Title { get; }
@@ -27,7 +26,10 @@ namespace Acr.UserDialogs
         /// </summary>
         public IReadOnlyList<string> Buttons { get; }
 
-        public bool IsToast { get; }
+        /// <summary>
+        /// A toast has no button; an alert or a confirm always has one.
+        /// </summary>
+        public bool IsToast => Buttons.Count == 0;
 
         internal Task<int> Answer => _answer.Task;
 

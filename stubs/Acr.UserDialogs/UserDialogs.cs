@@ -61,7 +61,7 @@ namespace Acr.UserDialogs
 
             public void Toast(string title, TimeSpan? dismissTimer = null)
             {
-                Add(new DeviceDialog(title, null, new string[0], true));
+                Add(new DeviceDialog(title, null, new string[0]));
             }
 
             public async Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
@@ -71,7 +71,7 @@ namespace Acr.UserDialogs
 
             private static Task<int> Show(string message, string title, CancellationToken? cancelToken, params string[] buttons)
             {
-                var dialog = new DeviceDialog(title, message, buttons, false);
+                var dialog = new DeviceDialog(title, message, buttons);
                 Add(dialog);
                 cancelToken?.Register(dialog.Dismiss);
                 return dialog.Answer;
