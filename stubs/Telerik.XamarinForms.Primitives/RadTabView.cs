@@ -111,14 +111,16 @@ namespace Telerik.XamarinForms.Primitives
                 {
                     SetRow(item, _headerPosition == TabViewHeaderPosition.Top ? 1 : 0);
                     Children.Insert(index++, item);
-                    // As on the device, the first item of an empty tab view starts selected.
-                    if (_selectedItem == null && _items.Count == 1)
-                    {
-                        item.IsSelected = true;
-                    }
+                    // An item selected before it was added (its IsSelected change could not reach
+                    // the tab view) takes the selection now; as on the device, the first item of an
+                    // empty tab view starts selected (now a child, the item reports that itself).
                     if (item.IsSelected)
                     {
                         OnItemIsSelectedChanged(item);
+                    }
+                    else if (_selectedItem == null && _items.Count == 1)
+                    {
+                        item.IsSelected = true;
                     }
                 }
             }
