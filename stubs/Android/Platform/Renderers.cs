@@ -134,14 +134,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 return;
             }
-            Type type = Registrar.Registered.GetHandlerTypeForObject(element);
-            IVisualElementRenderer renderer = null;
-            if (type != null && typeof(IVisualElementRenderer).IsAssignableFrom(type))
-            {
-                renderer = (IVisualElementRenderer)(type.GetConstructor(new[] { typeof(Context) }) != null
-                    ? Activator.CreateInstance(type, context)
-                    : Activator.CreateInstance(type));
-            }
+            // Made with the (Context) constructor, else the parameterless one; null when none is registered.
+            IVisualElementRenderer renderer = Registrar.Registered.GetHandlerForObject<IVisualElementRenderer>(element, context);
             s_renderers.Add(element, renderer);
             element.IsPlatformEnabled = true;
             renderer?.SetElement(element);
