@@ -328,7 +328,7 @@ namespace Android.Host
             text.Numbering = !dialogs.Any(d => !d.IsToast);
             if (pages.Count > 0)
             {
-                text.Page(pages[0], lines);
+                text.Page(pages[pages.Count - 1], lines);
             }
             else
             {

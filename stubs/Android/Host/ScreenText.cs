@@ -60,13 +60,9 @@ namespace Android.Host
             return _events.Count > 0;
         }
 
+        /// <summary>Draws the innermost visible page, which the screen finds through the navigation, tab and modal stacks.</summary>
         public void Page(Page page, List<string> o)
         {
-            if (page is IPageContainer<Page> container)
-            {
-                Page(container.CurrentPage, o);
-                return;
-            }
             o.Add("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
             // Toolbar items show in the navigation bar, when the page has one.
             List<ToolbarItem> tools = page.ToolbarItems.Where(t => t.IsEnabled).ToList();
