@@ -154,22 +154,8 @@ namespace Android.Host
                         Row(row, o);
                     }
                     break;
-                case Layout<View> layout:
-                    foreach (View child in layout.Children)
-                    {
-                        View(child, o);
-                    }
-                    break;
-                case ContentView content when content.ControlTemplate == null:
-                    View(content.Content, o);
-                    break;
-                case ScrollView scroll:
-                    View(scroll.Content, o);
-                    break;
-                case ContentPresenter presenter:
-                    View(presenter.Content, o);
-                    break;
                 default:
+                    // A layout's children in order; the content of a ContentView, ScrollView or ContentPresenter.
                     foreach (View child in element.LogicalChildren.OfType<View>())
                     {
                         View(child, o);
