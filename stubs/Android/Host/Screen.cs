@@ -27,7 +27,6 @@ namespace Android.Host
         private List<ScreenText.Target> _targets = new List<ScreenText.Target>();
         private List<Page> _shown = new List<Page>();
         private FormsApplication _app;
-        private bool _raised;
 
         private Screen(Util.DisplayMetrics metrics)
         {
@@ -80,7 +79,7 @@ namespace Android.Host
         }
 
         /// <summary>The screen as text; each control that can be used is numbered [N].</summary>
-        public string Render() => IsClosed ? RenderNow() : OnUiNow(RenderNow);
+        public string Render() => IsClosed ? RenderNow().Text : OnUiNow(() => RenderNow().Text);
 
         /// <summary>
         /// Carries out one command on the control numbered in the last screen rendered, and
@@ -154,7 +153,7 @@ namespace Android.Host
             for (int i = 0; i < 5; i++)
             {
                 await WaitIdle();
-                if (IsClosed || !await OnUi(() => RenderNow() != null && _raised))
+                if (IsClosed || !await OnUi(() => RenderNow().Raised))
                 {
                     return;
                 }
@@ -315,11 +314,12 @@ namespace Android.Host
             }
         }
 
-        private string RenderNow()
+        /// <summary>The screen as text, and whether drawing it raised events (ItemAppearing, RemainingItemsThresholdReached).</summary>
+        private (string Text, bool Raised) RenderNow()
         {
             if (IsClosed)
             {
-                return "(the app is closed)";
+                return ("(the app is closed)", false);
             }
             var text = new ScreenText(_activities.LastOrDefault());
             IReadOnlyList<DeviceDialog> dialogs = UserDialogs.Open;
@@ -354,8 +354,8 @@ namespace Android.Host
                 lines.AddRange(_notices.Select(n => "» " + n));
             }
             _targets = text.Targets;
-            _raised = text.RaiseEvents(Looper);
-            return string.Join(Environment.NewLine, lines);
+            bool raised = text.RaiseEvents(Looper);
+            return (string.Join(Environment.NewLine, lines), raised);
         }
     }
 }
