@@ -152,14 +152,11 @@ namespace Android.App
 
         internal Application(Assembly apk, Util.DisplayMetrics metrics)
         {
-            Apk = apk;
             _resources = new Resources(metrics);
             _packageManager = new PackageManager(apk);
         }
 
         public static Content.Context Context { get; internal set; }
-
-        internal Assembly Apk { get; }
 
         public override Resources Resources => _resources;
 
