@@ -211,7 +211,7 @@ namespace Android.Host
             if (previous != null)
             {
                 previous.Stop();
-                if (previous.IsFinishing || previous.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
+                if (previous.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true)
                 {
                     _activities.Remove(previous);
                     previous.Destroy();
