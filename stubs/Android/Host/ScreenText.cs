@@ -90,7 +90,7 @@ namespace Android.Host
             switch (view)
             {
                 case Label label:
-                    AddText(o, label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text);
+                    AddText(o, label.FormattedText?.ToString() ?? label.Text);
                     break;
                 case Button button:
                     string caption = string.IsNullOrEmpty(button.Text) ? Short(button.ImageSource) : button.Text;
