@@ -60,13 +60,9 @@ namespace Android.Host
             return _events.Count > 0;
         }
 
+        /// <summary>Draws the innermost visible page, which the screen finds through the navigation, tab and modal stacks.</summary>
         public void Page(Page page, List<string> o)
         {
-            if (page is IPageContainer<Page> container)
-            {
-                Page(container.CurrentPage, o);
-                return;
-            }
             o.Add("== " + (string.IsNullOrEmpty(page.Title) ? page.GetType().Name : page.Title) + " ==");
             // Toolbar items show in the navigation bar, when the page has one.
             List<ToolbarItem> tools = page.ToolbarItems.Where(t => t.IsEnabled).ToList();
@@ -94,7 +90,7 @@ namespace Android.Host
             switch (view)
             {
                 case Label label:
-                    AddText(o, label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text);
+                    AddText(o, label.FormattedText?.ToString() ?? label.Text);
                     break;
                 case Button button:
                     string caption = string.IsNullOrEmpty(button.Text) ? Short(button.ImageSource) : button.Text;
@@ -158,22 +154,8 @@ namespace Android.Host
                         Row(row, o);
                     }
                     break;
-                case Layout<View> layout:
-                    foreach (View child in layout.Children)
-                    {
-                        View(child, o);
-                    }
-                    break;
-                case ContentView content when content.ControlTemplate == null:
-                    View(content.Content, o);
-                    break;
-                case ScrollView scroll:
-                    View(scroll.Content, o);
-                    break;
-                case ContentPresenter presenter:
-                    View(presenter.Content, o);
-                    break;
                 default:
+                    // A layout's children in order; the content of a ContentView, ScrollView or ContentPresenter.
                     foreach (View child in element.LogicalChildren.OfType<View>())
                     {
                         View(child, o);
