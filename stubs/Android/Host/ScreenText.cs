@@ -113,6 +113,11 @@ namespace Android.Host
                     var browser = (Platform.GetRenderer(web) as WebViewRenderer)?.Control;
                     o.Add(browser?.Url == null ? "WebView (blank)" : $"WebView {browser.Url} ({browser.State})");
                     AddText(o, string.Join("\n", (browser?.Text ?? "").Split('\n').Take(MaxWebLines)));
+                    if (browser?.State == "loading")
+                    {
+                        // Counted like a raised event, so the screen waits for the page and draws again.
+                        _events.Add(() => { });
+                    }
                     break;
                 case ListView list:
                     List(list, o);
