@@ -8,6 +8,7 @@ using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using CyreTo.Bootstrap;
 using CyreTo.Contracts.Services.General;
+using CyreTo.Services;
 using CyreTo.ViewModels;
 using Plugin.Multilingual;
 using Xamarin.Forms;
@@ -99,6 +100,7 @@ namespace CyreTo
 
             Console.WriteLine("GameControllerExample:HandleNotificationReceived: " + message);
             Console.WriteLine("displayType: " + notification.displayType);
+            Helper.DisplayNotificationAlert(notification.payload.title, message);
         }
 
         void HandleNotificationOpened(OSNotificationOpenedResult result)

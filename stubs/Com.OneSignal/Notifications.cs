@@ -25,6 +25,7 @@ namespace Com.OneSignal.Abstractions
 
     public class OSNotificationPayload
     {
+        public string title;
         public string body;
         public Dictionary<string, object> additionalData;
     }

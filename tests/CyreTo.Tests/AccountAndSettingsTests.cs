@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Com.OneSignal;
+using Com.OneSignal.Abstractions;
 using Plugin.Connectivity;
 using Xamarin.Forms;
 using Xunit;
@@ -383,10 +385,16 @@ namespace CyreTo.Tests
         }
 
         [Fact]
-        public async Task TheNotificationsChoiceIsKept()
+        public async Task TheNotificationsChoiceIsKeptAndGatesPushAlerts()
         {
+            Task Push() => Screen.OnUi(() => OneSignal.Current.Receive(new OSNotification { payload = new OSNotificationPayload { title = "News", body = "Hello" } }));
             await Menu(R.menuSETTINGS);
+            await Push();
+            await Dismiss("-- dialog --\nNews\nHello");
             await Toggle("Switch: on");
+            await Push();
+            await Screen.WaitIdle();
+            Assert.DoesNotContain("Hello", Text);
             await Launch();
             await Menu(R.menuSETTINGS);
             await Shows("Switch: off");
@@ -412,7 +420,7 @@ namespace CyreTo.Tests
         public async Task ContactUsOpensTheStoresContactPageAndItsPostSaysSent()
         {
             await Menu(R.menuContactUs);
-            await Shows($"WebView {Shop.Server.BaseUrl}contact/?ismobile=1&___store=ar (loaded)");
+            Assert.Contains($"WebView {Shop.Server.BaseUrl}contact/?ismobile=1&___store=ar (loaded)", Text);
             Page page = Screen.CurrentPage;
             await Screen.OnUi(() => page.FindByName<WebView>("wbBrowser2").Source = Shop.Server.BaseUrl + "contact/index/post");
             await Dismiss(R.EmailSent);

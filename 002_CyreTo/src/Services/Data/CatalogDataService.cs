@@ -1211,6 +1211,7 @@ namespace CyreTo.Services.Data
             }
 
             Application.Current.Properties["NotificationStatus"] = sValue;
+            ApiConstants.AllowNotification = isNotificationChecked;
             Application.Current.SavePropertiesAsync();
         }
 
