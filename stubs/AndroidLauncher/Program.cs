@@ -31,15 +31,7 @@ while (!screen.IsClosed && (line = Console.ReadLine()) != null)
     };
     try
     {
-        if (deviceEvent == null)
-        {
-            await screen.Run(line);
-        }
-        else
-        {
-            await screen.OnUi(deviceEvent);
-            await screen.WaitIdle();
-        }
+        await (deviceEvent == null ? screen.Run(line) : screen.Run(deviceEvent));
     }
     catch (ArgumentException e)
     {

@@ -387,13 +387,12 @@ namespace CyreTo.Tests
         [Fact]
         public async Task TheNotificationsChoiceIsKeptAndGatesPushAlerts()
         {
-            Task Push() => Screen.OnUi(() => OneSignal.Current.Receive(new OSNotification { payload = new OSNotificationPayload { title = "News", body = "Hello" } }));
+            Task Push() => Screen.Run(() => OneSignal.Current.Receive(new OSNotification { payload = new OSNotificationPayload { title = "News", body = "Hello" } }));
             await Menu(R.menuSETTINGS);
             await Push();
             await Dismiss("-- dialog --\nNews\nHello");
             await Toggle("Switch: on");
             await Push();
-            await Screen.WaitIdle();
             Assert.DoesNotContain("Hello", Text);
             await Launch();
             await Menu(R.menuSETTINGS);

@@ -130,6 +130,17 @@ namespace Android.Host
             await Settle();
         }
 
+        /// <summary>An event of the device itself (the connection, a push) on the UI thread; completes as a command does.</summary>
+        public async Task Run(Action deviceEvent)
+        {
+            lock (_notices)
+            {
+                _notices.Clear();
+            }
+            await OnUi(deviceEvent);
+            await Settle();
+        }
+
         /// <summary>Waits until the screen shows <paramref name="text"/>; false after the timeout.</summary>
         public async Task<bool> WaitFor(string text, TimeSpan timeout)
         {
