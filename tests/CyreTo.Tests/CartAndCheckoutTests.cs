@@ -156,7 +156,7 @@ namespace CyreTo.Tests
         {
             string email = await GuestCheckoutWithPayTabs(paid: true);
 
-            Assert.Contains(R.OrderSucceeded, Text);
+            await Shows(R.OrderSucceeded);
             Order order = Store.OrdersOf(email).Single();
             Assert.Equal("processing", order.Status);
             Assert.Equal("processing", order.History.Last().Status);
@@ -175,7 +175,7 @@ namespace CyreTo.Tests
         {
             string email = await GuestCheckoutWithPayTabs(paid: false);
 
-            Assert.Contains(R.OrderFailed, Text);
+            await Shows(R.OrderFailed);
             Assert.Equal("pending_payment", Store.OrdersOf(email).Single().Status);
             await Tap(R.ContinueShopping);
             await Shows("banner-bella.jpg");
