@@ -179,6 +179,27 @@ namespace CyreTo.Tests
             await Tap("[ " + R.Update);
             await Dismiss(R.InvalidEmail);
             Assert.Equal("Saleh", CustomerOf(email).Lastname);
+
+            // Once the account's token no longer works, the update says it failed, and a profile
+            // opened then, which has no names, asks for them.
+            lock (Store.Sync)
+            {
+                CustomerOf(email).Created = "2025-06-01 10:00:00";
+            }
+            await Type(R.Email, email);
+            await Tap("[ " + R.Update);
+            await Dismiss(R.FaildTryAgain);
+
+            await Menu(R.menuSIGNOUT);
+            await Dismiss(R.LogoutSuccessfully);
+            await SignIn(email);
+            lock (Store.Sync)
+            {
+                CustomerOf(email).Created = "2025-06-02 10:00:00";
+            }
+            await Tap("tab_menu_profile");
+            await Tap("[ " + R.Update);
+            await Dismiss(R.RequiredFields);
         }
 
         private async Task ChangePassword(string old, string password, string confirm)
@@ -295,6 +316,10 @@ namespace CyreTo.Tests
             try
             {
                 await OpenDemoOrders(R.CurrentOrder);
+                await Tap("[ " + R.TrackOrder);
+                await Dismiss(R.NoTrackingFound);
+                Assert.Contains("== OrderCurrentView ==", Text);
+                track.Carrier = null;
                 await Tap("[ " + R.TrackOrder);
                 await Dismiss(R.NoTrackingFound);
                 Assert.Contains("== OrderCurrentView ==", Text);
@@ -443,6 +468,10 @@ namespace CyreTo.Tests
                 await SignIn(DemoEmail, DemoPassword);
                 await Dismiss(R.CheckInternetConnection);
                 Assert.Contains("== LoginView ==", Text);
+                await Tap(R.ForgotPassword);
+                await Type(R.EnterYourEmail, DemoEmail);
+                await Tap("[ " + R.Send);
+                await Dismiss(R.CheckInternetConnection);
             }
             finally
             {

@@ -196,6 +196,37 @@ namespace CyreTo.Tests
             Assert.Contains("أكيوفيو مويست اليومية 30 عدسة", Text);
             Assert.Contains("أكيوفيو تروآي اليومية 90 عدسة", Text);
             Assert.DoesNotContain("أكيوفيو أوازيس 6 عدسات", Text);
+
+            // A sub-category with sub-categories of its own: the second visit starts from the
+            // cached list, which the shop's reply then brings up to date.
+            var toric = new ShopServer.Category { Id = 991, Parent = 74, Pos = 3, Name = "Toric", Ar = "عدسات توريك" };
+            var toricMonthly = new ShopServer.Category { Id = 992, Parent = 991, Pos = 1, Name = "Toric Monthly", Ar = "توريك شهرية" };
+            lock (Store.Sync)
+            {
+                Store.Categories.AddRange(new[] { toric, toricMonthly });
+            }
+            try
+            {
+                await Back();
+                await Back();
+                await TapItem("العدسات اللاصقة");
+                await TapItem("عدسات توريك");
+                await Shows("توريك شهرية");
+                await Back();
+                lock (Store.Sync)
+                {
+                    toricMonthly.Ar = "توريك أسبوعية";
+                }
+                await TapItem("عدسات توريك");
+                await Shows("توريك أسبوعية");
+            }
+            finally
+            {
+                lock (Store.Sync)
+                {
+                    Store.Categories.RemoveAll(c => c.Id == toric.Id || c.Id == toricMonthly.Id);
+                }
+            }
         }
 
         [Fact]

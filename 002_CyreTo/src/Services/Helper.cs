@@ -494,7 +494,7 @@ namespace CyreTo.Services
         /// </summary>
         public static string HtmlToPlainText(string html)
         {
-            const string tagWhiteSpace = @"(>|$)(\W|\n|\r)+<";//matches one or more (white space or line breaks) between '>' and '<'
+            const string tagWhiteSpace = @"(>|$)(\s|\n|\r)+<";//matches one or more (white space or line breaks) between '>' and '<'
             const string stripFormatting = @"<[^>]*(>|$)";//match any character between '<' and '>', even when end tag is missing
             const string lineBreak = @"<(br|BR)\s{0,1}\/{0,1}>";//matches: <br>,<br/>,<br />,<BR>,<BR/>,<BR />
             Regex lineBreakRegex = new Regex(lineBreak, RegexOptions.Multiline);

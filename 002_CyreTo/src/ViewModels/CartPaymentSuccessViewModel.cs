@@ -67,9 +67,9 @@ namespace CyreTo.ViewModels
 
                 DisplayProgressPopup = true;
 
-                // Blocks until the cart total is fetched and cached, so the popup closes and
-                // IsPaymentFinished is set only afterwards.
-                Task.Run(async () =>
+                // Waits, without holding the UI thread, until the cart total is fetched and cached,
+                // so the popup closes and IsPaymentFinished is set only afterwards.
+                await Task.Run(async () =>
                 {
                     CartTotalRootObject MagentoCartModelObj = null;
                     if (_authenticationService.IsUserAuthenticated())
@@ -93,7 +93,7 @@ namespace CyreTo.ViewModels
                     var list = ApiConstants.itemListCartList?.Select(c => { c.Quantity = Convert.ToInt32(Global.CartCountFirstLoad); return c; }).ToList();
 
                     await _catalogDataService.SaveCartCountToLocalCache(Global.CartCountFirstLoad);
-                }).GetAwaiter().GetResult();
+                });
 
 
                 DisplayProgressPopup = false;

@@ -71,9 +71,9 @@ namespace CyreTo.ViewModels
             Helper.CancelCachingAfterLanguChanged = true;
 
 
-            // Blocks until the category tree loads and replaces the global list before navigating
-            // home.
-            CyreToGlobal.ParentChildCategoryList = Task.Run(() => { return _catalogDataService.LoadParentChildCategoryList_Async(); }).GetAwaiter().GetResult();
+            // Waits, without holding the UI thread, until the category tree loads and replaces the
+            // global list before navigating home.
+            CyreToGlobal.ParentChildCategoryList = await Task.Run(() => { return _catalogDataService.LoadParentChildCategoryList_Async(); });
 
 
             IsBusy = false;

@@ -86,9 +86,8 @@ namespace CyreTo.ViewModels
 
             itemMenuTimerElapsed = itemMenu;
 
-            // The lambda reads the field when the timer fires, not when it starts. A quick second
-            // tap therefore makes the first timer hide the newer item's icon.
-            Device.StartTimer(TimeSpan.FromMilliseconds(500), () => Helper.HideAnimationTimerElapsed(itemMenuTimerElapsed));
+            // Each timer hides the icon of the item it was started for.
+            Device.StartTimer(TimeSpan.FromMilliseconds(500), () => Helper.HideAnimationTimerElapsed(itemMenu));
 
             CartTotalRootObject data = await _catalogDataService.SaveCartItem(itemMenu, OperationType.Add);
 
@@ -314,7 +313,8 @@ namespace CyreTo.ViewModels
                         if (!bIsUpdatesFound)
                         {
                             // SingleOrDefault throws if ListViewItems holds two items with the
-                            // same Id. The exception reaches the catch below and is rethrown.
+                            // same Id. The exception reaches the catch below, which says the load
+                            // failed.
                             Item item = ListViewItems.SingleOrDefault(y => y.Id == x.Id);
 
                             // The fields are rebuilt the same way the displayed items are, so that
@@ -400,7 +400,7 @@ namespace CyreTo.ViewModels
             catch (Exception e)
             {
                 Console.WriteLine(e);
-                throw;
+                await _dialogService.ShowDialog(Resources.FaildTryAgain, "", Resources.OK);
             }
         }
 
@@ -462,6 +462,8 @@ namespace CyreTo.ViewModels
             catch (Exception e)
             {
                 Console.WriteLine("Exception: " + e);
+                // The page that failed is asked for again by the next load.
+                searchList.CurrentPage--;
             }
 
             stopWatch.Stop();

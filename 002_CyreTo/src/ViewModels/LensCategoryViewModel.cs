@@ -113,7 +113,8 @@ namespace CyreTo.ViewModels
                 if (_item.HasChild)
                 {
                     ParentChildCategoryRootObiect ListChildrens = await LoadCategoryList(_item);
-                    await _navigationService.NavigateToAsync<LensCategoryViewModel>(ListChildrens);
+                    if (ListChildrens != null)
+                        await _navigationService.NavigateToAsync<LensCategoryViewModel>(ListChildrens);
                 }
                 else
                 {
@@ -202,6 +203,10 @@ namespace CyreTo.ViewModels
 
                 if (parentChildCategoryRootObiect != null)
                 {
+                    // The parent id goes into the cached copy too, so the next visit refreshes
+                    // this category again.
+                    parentChildCategoryRootObiect.ItemId = parentId;
+
                     string js = JsonConvert.SerializeObject(parentChildCategoryRootObiect, Formatting.None,
                           new JsonSerializerSettings
                           {
@@ -213,7 +218,8 @@ namespace CyreTo.ViewModels
                     // newer data.
                     await _catalogDataService.SetIntoCache("CategoryParent" + "_" + parentId.ToString(), js, DateTime.Now.AddYears(1));
 
-                    var bIsUpdatesFound = false;
+                    // A different number of entries is a change too, so a removed category goes.
+                    var bIsUpdatesFound = ListViewItems?.Count != parentChildCategoryRootObiect.items?.Count(x => x.id != 1);
 
                     parentChildCategoryRootObiect?.items?.OrderBy(s => s.position).ForEach(x => {
 
@@ -328,8 +334,7 @@ namespace CyreTo.ViewModels
                 IsBusy = false;
                 CyreTo.Constants.Global.homeViewModel.DisplayProgressPopup = false;
             }
-            // Reached after a failed call or a null reply; the caller then navigates with null,
-            // which InitializeAsync ignores.
+            // Reached after a failed call or a null reply; the caller then stays on its screen.
             return null;
         }
       

@@ -96,6 +96,12 @@ namespace CyreTo.ViewModels
                             AppResources.Resources.OK);
                 }
             }
+            else
+            {
+                DisplayProgressPopup = false;
+                await _dialogService.ShowDialog(AppResources.Resources.CheckInternetConnection, "",
+                        AppResources.Resources.OK);
+            }
         }
 
         public ICommand LoginCommand => new Command(async () =>

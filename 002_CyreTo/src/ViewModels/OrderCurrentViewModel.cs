@@ -91,12 +91,13 @@ namespace CyreTo.ViewModels
                     await _navigationService.NavigateToAsync<WebFormViewModel>($"aramex:{Aramexorder}");
                 }
                 // This is a case-sensitive substring match, unlike the exact carrier codes above.
-                if (orderTrackResult?.items?[0]?.tracks?[0]?.carrier_code?.IndexOf("dhl") != -1)
+                if (orderTrackResult?.items?[0]?.tracks?[0]?.carrier_code?.IndexOf("dhl") >= 0)
                 {
                     string dhlorderNumber = orderTrackResult?.items?[0]?.tracks?[0]?.track_number;
                     await _navigationService.NavigateToAsync<WebFormViewModel>($"TrackingDHL:{dhlorderNumber}");
                 }
-                if (orderTrackResult?.items?[0]?.tracks?[0]?.carrier_code == "custom")
+                // No carrier at all is treated as no tracking, like the "custom" carrier.
+                if ((orderTrackResult?.items?[0]?.tracks?[0]?.carrier_code ?? "custom") == "custom")
                 {
                     await _dialogService.ShowDialog(Resources.NoTrackingFound, "", Resources.OK);
                 }

@@ -123,6 +123,12 @@ namespace CyreTo.ViewModels
             // The stored profile is used as the base so only name, e-mail and newsletter change.
             // Addresses and other fields go back as the server returned them.
             Customer user = await _authenticationService.LoadUserProfile(Global.UserProfile?.UserToken);
+            if (user == null)
+            {
+                DisplayProgressPopup = false;
+                await _dialogService.ShowDialog(Resources.FaildTryAgain, "Error", Resources.OK);
+                return;
+            }
             var rootCustumerObj = new CustomerRootObject();
 
             user.firstname = FirstName;
@@ -249,19 +255,19 @@ namespace CyreTo.ViewModels
         private bool IsFormValid()
         {
             // The values are trimmed, so names made only of spaces count as empty.
-            if (string.IsNullOrEmpty(FirstName.Trim()))
+            if (string.IsNullOrEmpty(FirstName?.Trim()))
             {
                 _dialogService.ShowDialog(Resources.RequiredFields, "Error", Resources.OK);
                 return false;
             }
 
-            if (string.IsNullOrEmpty(LastName.Trim()))
+            if (string.IsNullOrEmpty(LastName?.Trim()))
             {
                 _dialogService.ShowDialog(Resources.RequiredFields, "Error", Resources.OK);
                 return false;
             }
 
-            if (string.IsNullOrEmpty(Email.Trim()))
+            if (string.IsNullOrEmpty(Email?.Trim()))
             {
                 _dialogService.ShowDialog(Resources.RequiredFields, "Error", Resources.OK);
                 return false;

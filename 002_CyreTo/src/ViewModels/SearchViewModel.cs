@@ -87,7 +87,7 @@ namespace CyreTo.ViewModels
             itemMenuTimerElapsed = itemMenu;
 
 
-            Device.StartTimer(TimeSpan.FromMilliseconds(500), () => Services.Helper.HideAnimationTimerElapsed(itemMenuTimerElapsed));
+            Device.StartTimer(TimeSpan.FromMilliseconds(500), () => Services.Helper.HideAnimationTimerElapsed(itemMenu));
 
             var cartTotalRootObject = await _catalogDataService.SaveCartItem(itemMenu, OperationType.Add);
             if (cartTotalRootObject != null)
@@ -285,6 +285,8 @@ namespace CyreTo.ViewModels
             catch (Exception ex)
             {
                 Console.WriteLine("Exception: " + ex);
+                // The page that failed is asked for again by the next load.
+                searchList.CurrentPage--;
             }
 
 

@@ -14,8 +14,7 @@ namespace CyreTo.Views
         ItemDetailViewModel ViewModel => viewModel;
 
         /// <summary>
-        /// Base is called once here with its result discarded, and again below only when the popup
-        /// was open.
+        /// Base is called once here with its result discarded.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
@@ -24,7 +23,7 @@ namespace CyreTo.Views
             if (ViewModel.SolutionPopupIsOpened)
             {
                 ViewModel.SolutionPopupIsOpened = false;
-                return base.OnBackButtonPressed();
+                return true;
             }
             else
             {

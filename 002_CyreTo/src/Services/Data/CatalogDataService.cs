@@ -170,6 +170,8 @@ namespace CyreTo.Services.Data
                 Convert.ToInt32(CategoryList.MainCategory)
             };
             var result = await GetParentChildCategoryList_Async(arCatIds);
+            if (result == null)
+                return new List<ParentChildCategory>();
 
             Global.ParentChildCategoryList = new List<ParentChildCategory>();
             result?.items?.OrderBy(s => s.position).ForEach(x =>
@@ -544,7 +546,7 @@ namespace CyreTo.Services.Data
 
 
                 var addCartItemResultList = new List<AddCartItemResult>();
-                ApiConstants.itemListCartList.ForEach(async x =>
+                foreach (var x in ApiConstants.itemListCartList)
                 {
                     //Add New Cartona
                     var cartItemRootObject = new CartItemRootObject();
@@ -558,7 +560,7 @@ namespace CyreTo.Services.Data
                     AddCartItemResult addCartItemResult = await _genericRepository.PostAsync<CartItemRootObject, AddCartItemResult>(builder.ToString(), cartItemRootObject, Global.UserProfile.UserToken);
                     addCartItemResultList.Add(addCartItemResult);
 
-                });
+                }
 
                 if (addCartItemResultList.Count == ApiConstants.itemListCartList.Count)
                     return true;
@@ -733,7 +735,7 @@ namespace CyreTo.Services.Data
 
             try
             {
-                Global.GuestQuoteID = Task.Run(() => GetGuestQouteID()).GetAwaiter().GetResult();
+                Global.GuestQuoteID = await Task.Run(() => GetGuestQouteID());
                 var cartItemRootObject = new CartItemRootObject();
                 cartItemRootObject.cartItem = new CartItem();
                 cartItemRootObject.cartItem.sku = item.Sku;
@@ -965,16 +967,16 @@ namespace CyreTo.Services.Data
                 var items = await _genericRepository.GetAsync<List<GetUserCartItemsResult>>(builder.ToString(), UserToken);
                 int iTotalItemsToDeleteCount = items.Count();
                 int iDeletedItemsCount = 0;
-                items.ForEach(async x =>
+                foreach (var x in items)
                 {
                     builder = new UriBuilder(ApiConstants.BaseApiUrl);
                     builder.Path = new ApiConstants().Users_DeleteUserCartItem + x.item_id;
                     string result = await _genericRepository.DeleteAsync(builder.ToString(), UserToken);
-                    if (result.Replace("\"", "") == "true")
+                    if (result?.Replace("\"", "") == "true")
                     {
                         iDeletedItemsCount += 1;
                     }
-                });
+                }
 
                 if (iTotalItemsToDeleteCount == iDeletedItemsCount)
                 {
@@ -1113,7 +1115,7 @@ namespace CyreTo.Services.Data
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "rest/V1/configurable-products/" + Sku + "/children";
 
-            if (!string.IsNullOrEmpty(Global.AdminToken))
+            if (string.IsNullOrEmpty(Global.AdminToken))
             {
                 await _authenticationService.AuthenticateAdmin();
             }
@@ -1130,7 +1132,7 @@ namespace CyreTo.Services.Data
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = apiConstants.GetWebViewPageContent_Endpoint + (pageID);
 
-            if (!string.IsNullOrEmpty(Global.AdminToken))
+            if (string.IsNullOrEmpty(Global.AdminToken))
             {
                 await _authenticationService.AuthenticateAdmin();
             }
@@ -1268,6 +1270,8 @@ namespace CyreTo.Services.Data
                     builder.Path = "rest/V1/orders/" + orderId + "/emails";
                     result = await _genericRepository.PostAsyncReturnString(builder.ToString(), orderChangeStatusData, Global.AdminToken);
                 }
+                if (result == "true")
+                    return new OrderChangeStatusResult();
             }
             catch (Exception ex)
             {
@@ -1597,13 +1601,15 @@ namespace CyreTo.Services.Data
             paymentInformationRootObject.paymentMethod.method = "knet";
 
             var normalResult = await _genericRepository.PostAsyncReturnString<PaymentMethodRootObject>(builder.ToString(), paymentInformationRootObject, Global.UserProfile.UserToken);
+            if (normalResult == null)
+                return null;
 
             builder = new UriBuilder(ApiConstants.BaseApiUrl);
             builder.Path = "knet/payment/makepayment/quate_id/" + normalResult.Replace("\"", "");
 
             var result = await _genericRepository.GetAsync<UserPaymentURLResult>(builder.ToString(), Global.UserProfile.UserToken);
 
-            return result.url;
+            return result?.url;
         }
 
         public async Task<CountryCodeResult> GetCountryCode(string code)

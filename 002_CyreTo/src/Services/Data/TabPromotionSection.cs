@@ -125,6 +125,9 @@ namespace CyreTo.Services.Data
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                // A later page that failed is asked for again by the next load-more.
+                if (searchList.CurrentPage > 1)
+                    searchList.CurrentPage--;
                 await _dialogService.ShowDialog(Resources.FaildTryAgain, "", Resources.OK);
             }
             finally
