@@ -972,7 +972,7 @@ namespace CyreTo.Services.Data
                     builder = new UriBuilder(ApiConstants.BaseApiUrl);
                     builder.Path = new ApiConstants().Users_DeleteUserCartItem + x.item_id;
                     string result = await _genericRepository.DeleteAsync(builder.ToString(), UserToken);
-                    if (result?.Replace("\"", "") == "true")
+                    if (result.Replace("\"", "") == "true")
                     {
                         iDeletedItemsCount += 1;
                     }
