@@ -11,8 +11,6 @@ namespace CyreTo.Views
 {
     public partial class ItemDetailView : ContentPage
     {
-        ItemDetailViewModel ViewModel => viewModel;
-
         /// <summary>
         /// Base is called once here with its result discarded.
         /// </summary>
@@ -20,9 +18,9 @@ namespace CyreTo.Views
         {
             base.OnBackButtonPressed();
             // An open solution popup takes the first back press: it is closed and the page stays.
-            if (ViewModel.SolutionPopupIsOpened)
+            if (viewModel.SolutionPopupIsOpened)
             {
-                ViewModel.SolutionPopupIsOpened = false;
+                viewModel.SolutionPopupIsOpened = false;
                 return true;
             }
             else
