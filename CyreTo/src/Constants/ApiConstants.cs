@@ -29,9 +29,7 @@ namespace CyreTo.Constants
         public static List<Category> categoryList = null;
         public static string GuestQuoteId = "";
         public static string AboutUs = "";
-        #region CategoryGameOption
         public static bool AllowNotification { get; set; }
-        #endregion
 
         // Settings: read once from the environment where set, otherwise the shipped values.
         public static readonly string BaseApiUrl = Environment.GetEnvironmentVariable("CYRETO_SHOP_URL") ?? "https://www.shop.example/";
