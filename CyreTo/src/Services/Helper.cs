@@ -213,7 +213,7 @@ namespace CyreTo.Services
         /// id is absent from it. deleted is never set here and stays false. A null items list
         /// throws.
         /// </summary>
-        public static (bool bAdded, bool bDeleted, bool HasMoreItems) CheckIfOnlineHaveUpdates(ObservableCollection<Item> listViewItems, List<Item> items)
+        public static (bool bAdded, bool bDeleted, bool bLastPage) CheckIfOnlineHaveUpdates(ObservableCollection<Item> listViewItems, List<Item> items)
         {
             var bAdded = false;
             var bDeleted = false;

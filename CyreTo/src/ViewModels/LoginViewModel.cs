@@ -283,8 +283,8 @@ namespace CyreTo.ViewModels
 
             // A true result is treated as failure. The popup is closed and no reset request is
             // sent.
-            bool bIsEmailValid = await _authenticationService.IsEmailAvailable(EmailForResetPassword.Trim());
-            if (bIsEmailValid)
+            bool bIsEmailAvailable = await _authenticationService.IsEmailAvailable(EmailForResetPassword.Trim());
+            if (bIsEmailAvailable)
             {
                 await _dialogService.ShowDialog(AppResources.Resources.FaildTryAgain, "Error",
                         AppResources.Resources.OK);

@@ -252,7 +252,7 @@ namespace CyreTo.ViewModels
                         var returnedCollection = Helper.CheckIfOnlineHaveUpdates(ListViewItems, list);
 
                         bAdded = returnedCollection.bAdded;
-                        bLastPage = returnedCollection.HasMoreItems;
+                        bLastPage = returnedCollection.bLastPage;
                     }
                 }
                 if (bLastPage)

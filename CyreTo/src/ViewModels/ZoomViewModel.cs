@@ -39,10 +39,10 @@ namespace CyreTo.ViewModels
         { 
             // The argument must be an ObservableCollection<RotatorModel>. Any other type throws
             // InvalidCastException, and null throws at ToList.
-            ObservableCollection<RotatorModel> item = (ObservableCollection<RotatorModel>)_item;
+            ObservableCollection<RotatorModel> images = (ObservableCollection<RotatorModel>)_item;
 
             ImageCollection = new ObservableCollection<RotatorModel>();
-            item.ToList().ForEach(x =>
+            images.ToList().ForEach(x =>
             {
                 // This rewrites the caller's item in place, so the source collection also sees the
                 // new path. The Replace below then finds nothing left to change.

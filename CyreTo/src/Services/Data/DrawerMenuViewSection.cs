@@ -77,9 +77,9 @@ namespace CyreTo.Services.Data
             // Items are routed by comparing Title with the current localized resource strings. A
             // Title must equal the matching Resources value at tap time, or the tap falls through
             // every branch and does nothing.
-            var child = item.Title;
+            var title = item.Title;
 
-            if (child == Resources.menuWHATSNEW)
+            if (title == Resources.menuWHATSNEW)
             {
                 // Every filter list is set to an empty list and not left null. Only Category gets
                 // an entry: the "what's new" category, whose Id comes from the CategoryList enum
@@ -100,42 +100,42 @@ namespace CyreTo.Services.Data
                 await _navigationService.NavigateToAsync<FilterItemsViewModel>(searchlist);
             }
 
-            else if (child == Resources.menuABOUTUS)
+            else if (title == Resources.menuABOUTUS)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<WebFormViewModel>(Resources.menuABOUTUS);
             }
-            else if (child == Resources.menuPRIVACYPOLICY)
+            else if (title == Resources.menuPRIVACYPOLICY)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<WebFormViewModel>(Resources.menuPRIVACYPOLICY);
             }
-            else if (child == Resources.menuTERMS)
+            else if (title == Resources.menuTERMS)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<WebFormViewModel>(Resources.menuTERMS);
             }
-            else if (child == Resources.menuContactUs)
+            else if (title == Resources.menuContactUs)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<WebFormViewModel>(Resources.menuContactUs);
             }
-            else if (child == Resources.menuLangauge)
+            else if (title == Resources.menuLangauge)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<ChangeLanguageViewModel>();
             }
-            else if (child == Resources.menuEditProfile)
+            else if (title == Resources.menuEditProfile)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<RegisterAddressListViewModel>();
             }
-            else if (child == Resources.menuSETTINGS)
+            else if (title == Resources.menuSETTINGS)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<SettingsViewModel>(Resources.menuSETTINGS);
             }
-            else if (child == Resources.menuSIGNOUT)
+            else if (title == Resources.menuSIGNOUT)
             {
                 Global.homeViewModel.IsOpen = false;
 
@@ -193,7 +193,7 @@ namespace CyreTo.Services.Data
                     await _navigationService.NavigateToAsync<LoginViewModel>();
                 }
             }
-            else if (child == Resources.menuSIGNIN)
+            else if (title == Resources.menuSIGNIN)
             {
                 Global.homeViewModel.IsOpen = false;
                 await _navigationService.NavigateToAsync<LoginViewModel>();

@@ -20,9 +20,9 @@ namespace CyreTo.Contracts.Services.Data
         Task<IEnumerable<Item>> GetAllItems_WhatsNew_Async();
         Task<IEnumerable<Item>> GetAllItems_CommingSoon_Async();
         Task<IEnumerable<Item>> GetAllItems_WishList_Async();
-        Task<bool> SaveFavouriteItem(Models.Item itemMenu, OperationType add);
+        Task<bool> SaveFavouriteItem(Models.Item itemMenu, OperationType operationType);
         Task<IEnumerable<Item>> GetAllItems_Cart_Async();
-        Task<MagentoModels.CartTotalRootObject> SaveCartItem(CyreTo.Models.Item itemMenu, OperationType add);
+        Task<MagentoModels.CartTotalRootObject> SaveCartItem(CyreTo.Models.Item itemMenu, OperationType operationType);
         Task<List<Item>> GetAllItems_SearchItems_Async(CyreTo.Models.SearchList searchList);
         Task<ItemDetails> Item_GetBySku(string Sku);
         Task<List<ItemDetails>> Item_GetConfigurableChildernBySku(string Sku);
@@ -40,7 +40,7 @@ namespace CyreTo.Contracts.Services.Data
         /// LoadGuestOnlineCartItems instead.
         /// </summary>
         Task<List<GetUserCartItemsResult>> LoadUserOnlineCartItems(string UserToken);
-        Task<AddCartItemResult> UpdateUserOnlineCartItemQty(string userToken, Item itemMenu, string v);
+        Task<AddCartItemResult> UpdateUserOnlineCartItemQty(string userToken, Item itemMenu, string Qty);
         /// <summary>
         /// Both a user token and an admin token are passed; the result only reports whether the
         /// coupon was applied.
@@ -55,9 +55,9 @@ namespace CyreTo.Contracts.Services.Data
         Task<string> GetGuestQouteID(bool EmptyGuestQouteID = false);
         Task<CartTotalRootObject> GetGuestCartTotal(string guestQuoteId);
         Task<List<GetUserCartItemsResult>> LoadGuestOnlineCartItems();
-        Task<AddCartItemResult> UpdateGuestOnlineCartItemQty(Item itemMenu, string toString);
+        Task<AddCartItemResult> UpdateGuestOnlineCartItemQty(Item itemMenu, string Qty);
         Task<AddCartItemResult> AddUserOnlineCartItem(string userToken, Item item);
-        Task<bool> DeleteGuestOnlineCartItem(string toString);
+        Task<bool> DeleteGuestOnlineCartItem(string ItemID);
         Task SetCurrentLanguage(string newLanguage);
         Task SaveCartCountToLocalCache(string cartCountFirstLoad);
 
@@ -88,7 +88,7 @@ namespace CyreTo.Contracts.Services.Data
         /// The expiry is an absolute DateTimeOffset, so the caller decides how long the cached
         /// entry lives.
         /// </summary>
-        Task SetIntoCache(string allItemsCartList, object itemListCartList, DateTimeOffset addYears);
+        Task SetIntoCache(string CacheName, object Value, DateTimeOffset Expiration);
         Task<OrderHistoryResult> LoadUserOrderHistory();
         Task<OrderHistoryResult> LoadUserOrderCurrent();
         /// <summary>
@@ -105,6 +105,6 @@ namespace CyreTo.Contracts.Services.Data
         /// <summary>
         /// Returns object, so callers must cast to the type that was stored under this key.
         /// </summary>
-        Task<object> GetFromCache(string homeMainCategory);
+        Task<object> GetFromCache(string CacheName);
     }
 }

@@ -10,6 +10,6 @@ namespace CyreTo.Contracts.Services.General
         /// <summary>
         /// Resolves true or false from the user's choice between the two labelled buttons.
         /// </summary>
-        Task<bool> ShowConfirm(string appVersionMsg, string empty, string ok, string cancel);
+        Task<bool> ShowConfirm(string message, string title, string okText, string cancelText);
     }
 }
