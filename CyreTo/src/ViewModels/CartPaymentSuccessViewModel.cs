@@ -90,7 +90,7 @@ namespace CyreTo.ViewModels
 
                     // Overwrites each cached cart item's Quantity in place with the total count. A
                     // null list is skipped, and a null count gives 0.
-                    var list = ApiConstants.itemListCartList?.Select(c => { c.Quantity = Convert.ToInt32(Global.CartCountFirstLoad); return c; }).ToList();
+                    ApiConstants.itemListCartList?.Select(c => { c.Quantity = Convert.ToInt32(Global.CartCountFirstLoad); return c; }).ToList();
 
                     await _catalogDataService.SaveCartCountToLocalCache(Global.CartCountFirstLoad);
                 });

@@ -10,7 +10,6 @@ using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
-using CyreToGlobal = CyreTo.Constants.Global;
 
 namespace CyreTo.ViewModels
 {
@@ -73,7 +72,7 @@ namespace CyreTo.ViewModels
 
             // Waits, without holding the UI thread, until the category tree loads and replaces the
             // global list before navigating home.
-            CyreToGlobal.ParentChildCategoryList = await Task.Run(() => { return _catalogDataService.LoadParentChildCategoryList_Async(); });
+            Global.ParentChildCategoryList = await Task.Run(() => { return _catalogDataService.LoadParentChildCategoryList_Async(); });
 
 
             IsBusy = false;

@@ -49,7 +49,6 @@ namespace CyreTo.ViewModels
             this._catalogDataService = catalogDataService;
             drawerMenuViewSection = _drawerMenuViewSection;
             this._authenticationService = authenticationService;
-            this._authenticationService = authenticationService;
             // Publishes this instance through a static so other code can reach it. A second
             // construction replaces the reference.
             Global.homeViewModel = this;

@@ -165,7 +165,6 @@ namespace CyreTo.ViewModels
                     {
                         stat = "تمت المعالجة";
                     }
-                    var dt  =   x.updated_at;
                     // The price shows the base total and currency code, so 250.5 with "SAR"
                     // becomes "250.5 SAR".
                     ListViewItems.Add(
@@ -176,7 +175,7 @@ namespace CyreTo.ViewModels
                             order_id = x.items[0].order_id,
                             OrderId = "#" + x.increment_id.ToString(),
                             OrderStatus = stat,
-                            Updated_at = dt,
+                            Updated_at = x.updated_at,
                             PriceFormatted =  x.base_grand_total.ToString() + " " + x.base_currency_code,
                             IsInStock = true,
                             IsSelected = true

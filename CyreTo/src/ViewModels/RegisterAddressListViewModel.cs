@@ -56,7 +56,7 @@ namespace CyreTo.ViewModels
         private async void OnAddressAddNewCommand()
         {
             // "-1" is passed where AddressDetailsCommand passes a real address id.
-            await _navigationService.NavigateToAsync<RegisterAddressDetailsViewModel>("-1".ToString());
+            await _navigationService.NavigateToAsync<RegisterAddressDetailsViewModel>("-1");
         }
 
 

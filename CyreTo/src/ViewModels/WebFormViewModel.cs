@@ -93,8 +93,7 @@ namespace CyreTo.ViewModels
                 }
 
 
-                var conetnt = await _catalogDataService.GetWebViewPageContent(id);
-                conetntString = conetnt;
+                conetntString = await _catalogDataService.GetWebViewPageContent(id);
                 IsBusy = false;
 
             }
@@ -109,8 +108,7 @@ namespace CyreTo.ViewModels
                 }
 
 
-                var conetnt = await _catalogDataService.GetWebViewPageContent(id);
-                conetntString = conetnt;
+                conetntString = await _catalogDataService.GetWebViewPageContent(id);
                 IsBusy = false;
 
             }
@@ -125,8 +123,7 @@ namespace CyreTo.ViewModels
                 }
 
 
-                var conetnt = await _catalogDataService.GetWebViewPageContent(id);
-                conetntString = conetnt;
+                conetntString = await _catalogDataService.GetWebViewPageContent(id);
                 IsBusy = false;
 
             }
@@ -228,7 +225,7 @@ namespace CyreTo.ViewModels
             {
 
 
-                BorwserConent = conetntString?.ToString();
+                BorwserConent = conetntString;
 
                 // Url is cleared so the fetched HTML is not overridden by an address left over
                 // from an earlier call.

@@ -26,16 +26,14 @@ namespace CyreTo.Views
 			SetValue(NavigationPage.HasBackButtonProperty, false);
 			BackgroundColor = GetResource<Color>("MainWhiteBgColor");
 
-			var absoluteLayout = new AbsoluteLayout
+			rootLayout = new AbsoluteLayout
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.FillAndExpand
 			};
-			var stackLayout = new StackLayout();
-			AbsoluteLayout.SetLayoutBounds(stackLayout, new Rectangle(0.0, 0.0, 1.0, 1.0));
-			AbsoluteLayout.SetLayoutFlags(stackLayout, AbsoluteLayoutFlags.All);
-			rootLayout = absoluteLayout;
-			mainLayout = stackLayout;
+			mainLayout = new StackLayout();
+			AbsoluteLayout.SetLayoutBounds(mainLayout, new Rectangle(0.0, 0.0, 1.0, 1.0));
+			AbsoluteLayout.SetLayoutFlags(mainLayout, AbsoluteLayoutFlags.All);
 
 			var pageGrid = new Grid { VerticalOptions = LayoutOptions.FillAndExpand };
 			pageGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });
@@ -161,10 +159,10 @@ namespace CyreTo.Views
 
 			scrollView.Content = formGrid;
 			pageGrid.Children.Add(scrollView);
-			stackLayout.Children.Add(pageGrid);
-			absoluteLayout.Children.Add(stackLayout);
-			absoluteLayout.Children.Add(new ProgressPopup());
-			Content = absoluteLayout;
+			mainLayout.Children.Add(pageGrid);
+			rootLayout.Children.Add(mainLayout);
+			rootLayout.Children.Add(new ProgressPopup());
+			Content = rootLayout;
 		}
 
 		private static Grid CreateLabelRow(int row, Thickness margin, string textKey, string styleKey)
@@ -202,7 +200,7 @@ namespace CyreTo.Views
 		{
 			// ProvideValue is called with a null service provider, so TranslateExtension must not
 			// depend on it.
-			return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+			return (string)new TranslateExtension { Text = key }.ProvideValue(null);
 		}
 
 		private static T GetResource<T>(string key)

@@ -28,14 +28,14 @@ namespace CyreTo.Views
                 InitializeComponent();
                 // Pushes the view's BindingContext down to the built tree; skipped while it is
                 // null, so a context set later reaches the children by normal inheritance.
-                if (rootLayout is BindableObject rootBindableObject && BindingContext != null)
+                if (rootLayout != null && BindingContext != null)
                 {
-                    rootBindableObject.BindingContext = BindingContext;
+                    rootLayout.BindingContext = BindingContext;
                 }
 
-                if (mainLayout is BindableObject mainBindableObject && BindingContext != null)
+                if (mainLayout != null && BindingContext != null)
                 {
-                    mainBindableObject.BindingContext = BindingContext;
+                    mainLayout.BindingContext = BindingContext;
                 }
             }
             catch (Exception e)
@@ -318,7 +318,7 @@ namespace CyreTo.Views
         {
             // Calls the markup extension directly with no service provider, so TranslateExtension
             // must not need one.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private static T GetResource<T>(string key)

@@ -185,7 +185,7 @@ namespace CyreTo.Services.Data
                     Name = x.name,
                     ParentId = x.parent_id,
                     Position = x.position,
-                    HasChild = (string.IsNullOrEmpty(x.children) ? 0 : 1) == 1
+                    HasChild = !string.IsNullOrEmpty(x.children)
                 });
             });
             Helper.ChangeLanguageFlag = false;
@@ -541,8 +541,7 @@ namespace CyreTo.Services.Data
                 await DeleteUserOnlineCartItemsList(Global.UserProfile.UserToken);
 
                 //Get QouteID
-                string normalResult = await Task.Run(() => GetUserQouteID(Global.UserProfile.UserToken));
-                var QuoteID = normalResult;
+                var QuoteID = await Task.Run(() => GetUserQouteID(Global.UserProfile.UserToken));
 
 
                 var addCartItemResultList = new List<AddCartItemResult>();
@@ -1125,8 +1124,6 @@ namespace CyreTo.Services.Data
 
         public async Task<string> GetWebViewPageContent(string pageID)
         {
-            string sFinalContent = string.Empty;
-
             ApiConstants apiConstants = new ApiConstants();
 
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
@@ -1176,9 +1173,7 @@ namespace CyreTo.Services.Data
 
         public async Task SetCurrentLanguage(string lang)
         {
-            string sValue = lang;
-
-            Application.Current.Properties["CurrentLanguage"] = sValue;
+            Application.Current.Properties["CurrentLanguage"] = lang;
             await Application.Current.SavePropertiesAsync();
 
         }
