@@ -7,6 +7,7 @@ using Autofac;
 using Com.OneSignal;
 using Com.OneSignal.Abstractions;
 using CyreTo.Bootstrap;
+using CyreTo.Constants;
 using CyreTo.Contracts.Services.General;
 using CyreTo.Services;
 using CyreTo.ViewModels;
@@ -30,9 +31,9 @@ namespace CyreTo
 
             // With no saved "CurrentLanguage" key the culture stays "ar"; a stored null value
             // makes currentLanguage null, which CultureInfo rejects.
-            if (Application.Current.Properties.ContainsKey("CurrentLanguage"))
+            if (Application.Current.Properties.ContainsKey(CacheNameConstants.CurrentLanguage))
             {
-                currentLanguage = Application.Current.Properties["CurrentLanguage"]?.ToString();
+                currentLanguage = Application.Current.Properties[CacheNameConstants.CurrentLanguage]?.ToString();
             }
 
             CrossMultilingual.Current.CurrentCultureInfo =

@@ -85,7 +85,7 @@ namespace CyreTo.Services
             // Elsewhere the call does nothing.
             if (ApiConstants.AllowNotification)
             {
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                 {
                     DialogService dialogService = new DialogService();
                     dialogService.ShowDialog(message, title, AppResources.Resources.OK);
@@ -179,9 +179,9 @@ namespace CyreTo.Services
                     }
                 }
 
-                item.Image = "https://www.shop.example/pub/media/catalog/product/cache/a90544bc52f002dbe888836e62d74d89/" + items[j].Custom_attributes.Where(x => x.attribute_code == "small_image").Select(x => x.value).SingleOrDefault()?.ToString();
+                item.Image = ApiConstants.ImageUrl + items[j].Custom_attributes.Where(x => x.attribute_code == "small_image").Select(x => x.value).SingleOrDefault()?.ToString();
 
-                item.Thumnbnail = "https://www.shop.example/pub/media/catalog/product/cache/f9c7fbe9b524c081a3ccf800cbd963eb/" + items[j].Custom_attributes.Where(x => x.attribute_code == "small_image").Select(x => x.value).SingleOrDefault()?.ToString();
+                item.Thumnbnail = ApiConstants.ImageUrlThumnbnail + items[j].Custom_attributes.Where(x => x.attribute_code == "small_image").Select(x => x.value).SingleOrDefault()?.ToString();
                 item.FavouriteIcon = "add_to_favourite";
                 // SingleOrDefault throws if the wishlist holds the same id twice.
                 bool iswishListItem = ApiConstants.itemListWishList.SingleOrDefault(x => x.Id == item.Id) != null;
@@ -319,7 +319,7 @@ namespace CyreTo.Services
             // Keeps the part before the first '-': "AB-12-R" gives "AB". A SKU without '-' is kept
             // whole.
             item.SkuModified = itemDetails.sku.Split(new char[] { '-' })?[0];
-            item.Image = "https://www.shop.example/pub/media/catalog/product/cache/a90544bc52f002dbe888836e62d74d89/" + itemDetails?.custom_attributes?.Where(x => x.attribute_code == "image").SingleOrDefault()?.value;
+            item.Image = ApiConstants.ImageUrl + itemDetails?.custom_attributes?.Where(x => x.attribute_code == "image").SingleOrDefault()?.value;
             item.Quantity = itemDetails.extension_attributes.stock_item.qty;
 
             item.IsInStock = itemDetails?.extension_attributes?.stock_item?.is_in_stock;
@@ -336,8 +336,8 @@ namespace CyreTo.Services
             item.ImageCollectionOrg = new List<RotatorModel>();
             itemDetails.media_gallery_entries?.ForEach(x =>
             {
-                item.ImageCollection.Add(new RotatorModel("https://www.shop.example/pub/media/catalog/product/cache/c687aa7517cf01e65c009f6943c2b1e9/" + x.file));
-                item.ImageCollectionOrg.Add(new RotatorModel("https://www.shop.example/pub/media/catalog/product/cache/c687aa7517cf01e65c009f6943c2b1e9/" + x.file));
+                item.ImageCollection.Add(new RotatorModel(ApiConstants.ImageUrlBig + x.file));
+                item.ImageCollectionOrg.Add(new RotatorModel(ApiConstants.ImageUrlBig + x.file));
             });
             // The first bundle option feeds the left eye and the second the right. If several
             // links are marked default, the last one wins the index.

@@ -66,7 +66,7 @@ namespace CyreTo.ViewModels
             {
                 // The alert is shown only when notifications are on and the platform is not
                 // Android.
-                if (Device.RuntimePlatform != "Android")
+                if (Device.RuntimePlatform != Device.Android)
                 {
                     _dialogService.ShowDialog(message, title, "OK");
                 }

@@ -230,7 +230,7 @@ namespace CyreTo.ViewModels
         {
             IsRefreshing = true;
 
-            await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(1));
+            await System.Threading.Tasks.Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
 
             await RefreshData();
 

@@ -1,3 +1,4 @@
+using CyreTo.Constants;
 using CyreTo.Contracts.Services.Data;
 using CyreTo.Contracts.Services.General;
 using CyreTo.Models;
@@ -47,14 +48,14 @@ namespace CyreTo.ViewModels
                 // This rewrites the caller's item in place, so the source collection also sees the
                 // new path. The Replace below then finds nothing left to change.
                 x.Image =
-                    x.Image.Replace("https://www.shop.example/pub/media/catalog/product/cache/a90544bc52f002dbe888836e62d74d89/",
-                        "https://www.shop.example/pub/media/catalog/product/cache/c687aa7517cf01e65c009f6943c2b1e9/");
+                    x.Image.Replace(ApiConstants.ImageUrl,
+                        ApiConstants.ImageUrlBig);
 
                 // Only Image is carried over to the new item.
                 RotatorModel xitem = new RotatorModel()
                 {
-                    Image = x.Image.Replace("https://www.shop.example/pub/media/catalog/product/cache/a90544bc52f002dbe888836e62d74d89/",
-                        "https://www.shop.example/pub/media/catalog/product/cache/c687aa7517cf01e65c009f6943c2b1e9/"),
+                    Image = x.Image.Replace(ApiConstants.ImageUrl,
+                        ApiConstants.ImageUrlBig),
                 };
 
                     ImageCollection.Add(xitem);

@@ -56,7 +56,7 @@ namespace CyreTo.Services.Data
         }
         public async Task<IEnumerable<Item>> GetAllItems_WhatsNew_Async()
         {
-            var cachedValue = await Task.Run(() => GetFromCache<List<Item>>("AllItems_WhatsNew"));
+            var cachedValue = await Task.Run(() => GetFromCache<List<Item>>(CacheNameConstants.AllItems_WhatsNew));
             if (cachedValue != null)
             {
                 ApiConstants.itemListWhatsNew = cachedValue;
@@ -64,10 +64,10 @@ namespace CyreTo.Services.Data
             }
 
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "rest/V1/products?fields=items[id,sku,name,price,status,visibility,created_at,updated_at,product_links,custom_attributes,type_id],search_criteria,total_count&searchCriteria[filter_groups][0][filters][0][field]=category_id&searchCriteria[filter_groups][0][filters][0][value]=38&searchCriteria[pageSize]=20";
+            builder.Path = ApiConstants.AllItems_WhatsNew_Endpoint + "20";
             await _authenticationService.AuthenticateAdmin();
             var RootObjectItemList = await _genericRepository.GetAsync<RootObjectItemList>(builder.ToString(), Global.AdminToken);
-            await Cache.InsertObject("AllItems_WhatsNew", RootObjectItemList.items, DateTimeOffset.Now.AddSeconds(1000));
+            await Cache.InsertObject(CacheNameConstants.AllItems_WhatsNew, RootObjectItemList.items, DateTimeOffset.Now.AddSeconds(1000));
             ApiConstants.itemListWhatsNew = RootObjectItemList.items;
             return RootObjectItemList.items;
         }
@@ -76,7 +76,7 @@ namespace CyreTo.Services.Data
         {
             try
             {
-                var cachedValue = await GetFromCache<List<Item>>("AllItems_CommingSoon");
+                var cachedValue = await GetFromCache<List<Item>>(CacheNameConstants.AllItems_CommingSoon);
                 if (cachedValue != null)
                 {
                     ApiConstants.itemListCommingSoon = cachedValue;
@@ -84,10 +84,10 @@ namespace CyreTo.Services.Data
                 }
 
                 UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                builder.Path = "rest/V1/products?fields=items[id,sku,name,price,status,visibility,created_at,updated_at,product_links,custom_attributes,type_id],search_criteria,total_count&searchCriteria[filter_groups][0][filters][0][field]=category_id&searchCriteria[filter_groups][0][filters][0][value]=43&searchCriteria[pageSize]=10";
+                builder.Path = ApiConstants.AllItems_CommingSoon_Endpoint + "10";
                 await _authenticationService.AuthenticateAdmin();
                 var RootObjectItemList = await Task.Run(() => _genericRepository.GetAsync<RootObjectItemList>(builder.ToString(), Global.AdminToken));
-                await Cache.InsertObject("AllItems_CommingSoon", RootObjectItemList.items, DateTimeOffset.Now.AddSeconds(1000));
+                await Cache.InsertObject(CacheNameConstants.AllItems_CommingSoon, RootObjectItemList.items, DateTimeOffset.Now.AddSeconds(1000));
                 ApiConstants.itemListCommingSoon = RootObjectItemList.items;
                 return RootObjectItemList.items;
             }
@@ -99,7 +99,7 @@ namespace CyreTo.Services.Data
 
         private string ChildCategoriesUrlBuilder(List<int> arCatIds)
         {
-            string Path = "rest/V1/categories/list";
+            string Path = ApiConstants.AllItems_CategoryBase_Endpoint;
 
             if (Helper.IsRtl)
             {
@@ -181,7 +181,7 @@ namespace CyreTo.Services.Data
                 Global.ParentChildCategoryList.Add(new ParentChildCategory()
                 {
                     Id = x.id,
-                    Image = "https://www.shop.example/pub/media/catalog/category/" + customAttributes?.value,
+                    Image = ApiConstants.CategoryImageUrl + customAttributes?.value,
                     Name = x.name,
                     ParentId = x.parent_id,
                     Position = x.position,
@@ -279,7 +279,7 @@ namespace CyreTo.Services.Data
         {
             if (CatId == Convert.ToInt32(CategoryList.OurChoice))
             {
-                await Cache.InsertObject("AllItems_OurChoice", rootObjectItemList.items, DateTimeOffset.Now.AddSeconds(100));
+                await Cache.InsertObject(CacheNameConstants.AllItems_OurChoice, rootObjectItemList.items, DateTimeOffset.Now.AddSeconds(100));
                 ApiConstants.itemListOurChoice = rootObjectItemList.items;
             }
             else if (CatId == Convert.ToInt32(CategoryList.Trend))
@@ -305,7 +305,7 @@ namespace CyreTo.Services.Data
             List<Item> cachedValue = null;
             if (Id == Convert.ToInt32(CategoryList.OurChoice))
             {
-                cachedValue = await GetFromCache<List<Item>>("AllItems_OurChoice");
+                cachedValue = await GetFromCache<List<Item>>(CacheNameConstants.AllItems_OurChoice);
                 if (cachedValue != null)
                 {
                     ApiConstants.itemListOurChoice = cachedValue;
@@ -643,7 +643,7 @@ namespace CyreTo.Services.Data
             try
             {
                 UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                builder.Path = "rest/V1/guest-carts/" + GuestQuoteID + "/totals";
+                builder.Path = ApiConstants.Guest_Cart + GuestQuoteID + "/totals";
                 var result = await _genericRepository.GetAsyncReturnString(builder.ToString(), "");
                 if (result != null)
                 {
@@ -708,7 +708,7 @@ namespace CyreTo.Services.Data
                 var QuoteID = await GetUserQouteID(UserToken);
 
                 UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                builder.Path = "rest/V1/carts/" + QuoteID + "/coupons/" + Coupon;
+                builder.Path = ApiConstants.Users_AddCouponToCart + QuoteID + "/coupons/" + Coupon;
                 var result = await _genericRepository.PutAsyncReturnString<object>(builder.ToString(), null, AdminToken);
                 if (result != null && result.Replace("\"", "") == "true")
                 {
@@ -821,7 +821,7 @@ namespace CyreTo.Services.Data
             {
                 Global.GuestQuoteID = await GetGuestQouteID();
                 UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                builder.Path = "rest/V1/guest-carts/" + Global.GuestQuoteID + "/items/" + ItemID;
+                builder.Path = ApiConstants.Guest_Cart + Global.GuestQuoteID + "/items/" + ItemID;
                 string result = await _genericRepository.DeleteAsyncReturnString(builder.ToString(), "");
 
                 if (!string.IsNullOrEmpty(result) && result.Replace("\"", "") == "true")
@@ -889,7 +889,7 @@ namespace CyreTo.Services.Data
             {
                 Global.GuestQuoteID = await GetGuestQouteID();
                 UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                builder.Path = "rest/V1/guest-carts/" + Global.GuestQuoteID + "/items/" + itemMenu.CartItemID.ToString();
+                builder.Path = ApiConstants.Guest_Cart + Global.GuestQuoteID + "/items/" + itemMenu.CartItemID.ToString();
 
                 var updateCartItemRootObject = new UpdateCartItemRootObject();
                 updateCartItemRootObject.cartItem = new CartItem();
@@ -996,7 +996,7 @@ namespace CyreTo.Services.Data
             try
             {
                 UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                builder.Path = "rest/V1/carts/mine";
+                builder.Path = ApiConstants.Users_GetUserQouteID;
                 string result = await _genericRepository.PostAsyncReturnString<LoginModel>(builder.ToString(), null, UserToken);
                 if (!string.IsNullOrEmpty(result))
                 {
@@ -1027,7 +1027,7 @@ namespace CyreTo.Services.Data
                 {
                        //Get new Guest Qoute ID
                         UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-                        builder.Path = "rest/V1/guest-carts";
+                        builder.Path = ApiConstants.Guest_GetGuestQouteID;
                         string result = await _genericRepository.PostAsyncReturnString<LoginModel>(builder.ToString(), null, "");
                         if (!string.IsNullOrEmpty(result))
                         {
@@ -1112,7 +1112,7 @@ namespace CyreTo.Services.Data
         public async Task<List<ItemDetails>> Item_GetConfigurableChildernBySku(string Sku)
         {
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "rest/V1/configurable-products/" + Sku + "/children";
+            builder.Path = ApiConstants.Item_GetConfigurableChildernBySku + Sku + "/children";
 
             if (string.IsNullOrEmpty(Global.AdminToken))
             {
@@ -1146,9 +1146,9 @@ namespace CyreTo.Services.Data
         {
             string sData = null;
 
-            if (Application.Current.Properties.ContainsKey("NotificationStatus"))
+            if (Application.Current.Properties.ContainsKey(CacheNameConstants.NotificationStatus))
             {
-                sData = Application.Current.Properties["NotificationStatus"]?.ToString();
+                sData = Application.Current.Properties[CacheNameConstants.NotificationStatus]?.ToString();
             }
 
             if (string.IsNullOrEmpty(sData))
@@ -1173,7 +1173,7 @@ namespace CyreTo.Services.Data
 
         public async Task SetCurrentLanguage(string lang)
         {
-            Application.Current.Properties["CurrentLanguage"] = lang;
+            Application.Current.Properties[CacheNameConstants.CurrentLanguage] = lang;
             await Application.Current.SavePropertiesAsync();
 
         }
@@ -1182,9 +1182,9 @@ namespace CyreTo.Services.Data
         {
             string sData = null;
 
-            if (Application.Current.Properties.ContainsKey("CurrentLanguage"))
+            if (Application.Current.Properties.ContainsKey(CacheNameConstants.CurrentLanguage))
             {
-                sData = Application.Current.Properties["CurrentLanguage"]?.ToString();
+                sData = Application.Current.Properties[CacheNameConstants.CurrentLanguage]?.ToString();
             }
 
             if (string.IsNullOrEmpty(sData))
@@ -1207,7 +1207,7 @@ namespace CyreTo.Services.Data
                 sValue = "true";
             }
 
-            Application.Current.Properties["NotificationStatus"] = sValue;
+            Application.Current.Properties[CacheNameConstants.NotificationStatus] = sValue;
             ApiConstants.AllowNotification = isNotificationChecked;
             Application.Current.SavePropertiesAsync();
         }
@@ -1600,7 +1600,7 @@ namespace CyreTo.Services.Data
                 return null;
 
             builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "knet/payment/makepayment/quate_id/" + normalResult.Replace("\"", "");
+            builder.Path = ApiConstants.Users_GetUserPaymentURL + normalResult.Replace("\"", "");
 
             var result = await _genericRepository.GetAsync<UserPaymentURLResult>(builder.ToString(), Global.UserProfile.UserToken);
 
@@ -1631,7 +1631,7 @@ namespace CyreTo.Services.Data
         public async Task<OrderHistoryResult> LoadUserOrderHistory()
         {
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "rest/V1/orders?searchCriteria[filter_groups][0][filters][0][field]=customer_id&searchCriteria[filter_groups][0][filters][0][value]=" + Global.UserProfile.UserId.ToString() + "&searchCriteria[filter_groups][0][filters][0][condition_type]=eq&searchCriteria[filter_groups][1][filters][0][field]=status&searchCriteria[filter_groups][1][filters][0][value]=complete&searchCriteria[filter_groups][1][filters][0][condition_type]=eq";
+            builder.Path = ApiConstants.AllItems_OrderHistory_Endpoint + Global.UserProfile.UserId.ToString() + "&searchCriteria[filter_groups][0][filters][0][condition_type]=eq&searchCriteria[filter_groups][1][filters][0][field]=status&searchCriteria[filter_groups][1][filters][0][value]=complete&searchCriteria[filter_groups][1][filters][0][condition_type]=eq";
 
             try
             {
@@ -1648,7 +1648,7 @@ namespace CyreTo.Services.Data
         public async Task<OrderHistoryResult> LoadUserOrderCurrent()
         {
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "rest/V1/orders?searchCriteria[filter_groups][0][filters][0][field]=customer_id&searchCriteria[filter_groups][0][filters][0][value]=" + Global.UserProfile.UserId.ToString() + "&searchCriteria[filter_groups][0][filters][0][condition_type]=eq&searchCriteria[filter_groups][1][filters][0][field]=status&searchCriteria[filter_groups][1][filters][0][value]=complete,pending_payment,canceled,closed&searchCriteria[filter_groups][1][filters][0][condition_type]=nin";
+            builder.Path = ApiConstants.AllItems_OrderHistory_Endpoint + Global.UserProfile.UserId.ToString() + "&searchCriteria[filter_groups][0][filters][0][condition_type]=eq&searchCriteria[filter_groups][1][filters][0][field]=status&searchCriteria[filter_groups][1][filters][0][value]=complete,pending_payment,canceled,closed&searchCriteria[filter_groups][1][filters][0][condition_type]=nin";
 
             try
             {
@@ -1665,7 +1665,7 @@ namespace CyreTo.Services.Data
         public async Task<OrderTrackResult> LoadUserOrderTrack(int? itemEntityId)
         {
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "rest/V1/shipments?searchCriteria[filter_groups][2][filters][1][field]=order_id&searchCriteria[filter_groups][2][filters][1][value]=" + itemEntityId + "&searchCriteria[filter_groups][2][filters][1][condition_type]=eq";
+            builder.Path = ApiConstants.AllItems_OrderTrack_Endpoint + itemEntityId + "&searchCriteria[filter_groups][2][filters][1][condition_type]=eq";
             try
             {
                 await _authenticationService.AuthenticateAdmin();
@@ -1680,7 +1680,7 @@ namespace CyreTo.Services.Data
         public async Task<string> LoadUserReOrder(int? itemEntityId)
         {
             UriBuilder builder = new UriBuilder(ApiConstants.BaseApiUrl);
-            builder.Path = "rest/V1/reorder/" + itemEntityId;
+            builder.Path = ApiConstants.AllItems_ReOrder_Endpoint + itemEntityId;
             try
             {
                var result = await _genericRepository.PostAsyncReturnString<string>(builder.ToString(), null, Global.UserProfile.UserToken);
