@@ -391,6 +391,29 @@ namespace CyreTo.Tests
             Assert.DoesNotContain("added_to_favourite", Text);
         }
 
+        [Fact]
+        public async Task FavouriteMarkedAgainFromAStaleListIsKeptOnceAndListsStillLoad()
+        {
+            const string moist = "أكيوفيو مويست اليومية 30 عدسة";
+            await Tap("العروض");
+            await Shows(moist);
+            await Tap("nav_bar_search");
+            await Type("Entry :", "مويست");
+            await Shows(moist);
+            await TapAfter(moist, "add_to_favourite");
+
+            await Back();
+            Assert.Equal("add_to_favourite", IconAfter(moist));
+            await TapAfter(moist, "add_to_favourite");
+            Assert.Equal("added_to_favourite", IconAfter(moist));
+
+            await Tap("الرئيسية");
+            await OpenDailyLenses();
+            await Shows(moist);
+            Assert.Equal("added_to_favourite", IconAfter(moist));
+            Assert.DoesNotContain("-- dialog --", Text);
+        }
+
         // ---- helpers ----
 
         /// <summary>

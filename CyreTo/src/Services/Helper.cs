@@ -183,7 +183,7 @@ namespace CyreTo.Services
 
                 item.Thumnbnail = ApiConstants.ImageUrlThumnbnail + items[j].Custom_attributes.Where(x => x.attribute_code == "small_image").Select(x => x.value).SingleOrDefault()?.ToString();
                 item.FavouriteIcon = "add_to_favourite";
-                // SingleOrDefault throws if the wishlist holds the same id twice.
+                // SaveFavouriteItem keeps each id once in the wishlist, as SingleOrDefault needs.
                 bool iswishListItem = ApiConstants.itemListWishList.SingleOrDefault(x => x.Id == item.Id) != null;
                 if (iswishListItem)
                 {

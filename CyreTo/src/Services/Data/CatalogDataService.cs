@@ -375,7 +375,7 @@ namespace CyreTo.Services.Data
                 if (cachedValue == null) cachedValue = new List<Item>();
 
                 ApiConstants.itemListWishList = cachedValue;
-                if (operationType == OperationType.Add)
+                if (operationType == OperationType.Add && !ApiConstants.itemListWishList.Any(x => x.Id == itemMenu.Id))
                 {
                     ApiConstants.itemListWishList.Add(itemMenu);
                 }
